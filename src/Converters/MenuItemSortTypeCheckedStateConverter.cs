@@ -1,0 +1,40 @@
+using AlvoLio.Localization;
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+
+namespace AlvoLio.Converters
+{
+    /// <summary>
+    /// Checks the sort menu item that matches the current sort type. 0 is creation date and 1 is
+    /// modification date.
+    /// </summary>
+    public class MenuItemSortTypeCheckedStateConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo cultureInfo)
+        {
+            if (value is int sortingType)
+            {
+                if (parameter is string binding)
+                {
+                    if (Languages.CreationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return sortingType == 0;
+                    }
+                    else if (Languages.ModificationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return sortingType == 1;
+                    }
+                }
+            }
+            // Other sort values, or an unknown label, give UnsetValue instead of false.
+            return DependencyProperty.UnsetValue;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo cultureInfo)
+        {
+            return DependencyProperty.UnsetValue;
+        }
+    }
+}

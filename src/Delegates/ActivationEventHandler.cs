@@ -1,0 +1,4 @@
+namespace AlvoLio.Delegates
+{
+    public delegate void ActivationEventHandler(string response);
+}

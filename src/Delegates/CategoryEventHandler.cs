@@ -1,0 +1,7 @@
+using AlvoLio.Entity;
+using AlvoLio.Model;
+
+namespace AlvoLio.Delegates
+{
+    public delegate void CategoryEventHandler(CategoryViewModel categoryModel);
+}

@@ -1,0 +1,6 @@
+using AlvoLio.Model;
+
+namespace AlvoLio.Delegates
+{
+    public delegate void CustomEventHandler<T>(T value);
+}

@@ -1,0 +1,4 @@
+namespace AlvoLio.Delegates
+{
+    public delegate void LinkEventHandler(string title, string url);
+}

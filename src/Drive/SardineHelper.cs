@@ -1,0 +1,51 @@
+using AlvoLio.Entity;
+using System;
+using System.Text;
+using System.Web;
+using WebDav;
+
+namespace AlvoLio.Drive
+{
+    public class SardineHelper
+    {
+        #region Method Region
+        public static string GetUrl(DriveEntity entity)
+        {
+            Uri uri = new Uri(entity.Url);
+
+            return uri.AbsoluteUri;
+        }
+        /// <summary>
+        /// Joins the scheme and host of the configured URL with the resource's path. The configured
+        /// port is not included.
+        /// </summary>
+        public static string GetUrl(DriveEntity entity, WebDavResource resource)
+        {
+            Uri uri = new Uri(entity.Url);
+
+            return uri.Scheme + "://" + uri.Host + resource.Uri;
+        }
+        public static string Encode(string url)
+        {
+            _ = HttpUtility.UrlEncode(url, Encoding.UTF8);
+            return url;
+        }
+        /// <summary>
+        /// Cuts off the last path segment, e.g. "a/b/c" gives "a/b". With no slash, or only a
+        /// leading one, the input comes back as it is.
+        /// </summary>
+        public static string GetParent(string url)
+        {
+            int lastIndexOf = url.LastIndexOf('/');
+            if(lastIndexOf <= 0)
+            {
+                return url;
+            }
+            else 
+            { 
+                return url.Substring(0, lastIndexOf);
+            }
+        }
+        #endregion Method Region
+    }
+}

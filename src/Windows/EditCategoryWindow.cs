@@ -1,0 +1,192 @@
+using System;
+using System.Collections.ObjectModel;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using System.Windows.Threading;
+using AlvoLio.Model;
+
+namespace AlvoLio.Windows;
+
+public class EditCategoryWindow : Window, IComponentConnector, IStyleConnector
+{
+	private CategoryViewModel categoryModel;
+
+	private int? color = null;
+
+	private readonly ObservableCollection<string> colorCollection = new ObservableCollection<string>();
+
+	private readonly string[] colors = new string[14]
+	{
+		"#2AA3EF", "#FF5A7C", "#57C2FB", "#8C6991", "#F8A942", "#164B5E", "#DB4D52", "#008C8C", "#F87489", "#16D6D9",
+		"#E62565", "#00BEA5", "#607D8B", "#B3346C"
+	};
+
+	internal TextBox TextBoxName;
+
+	internal Button ButtonChooseColor;
+
+	internal System.Windows.Shapes.Path PathColor;
+
+	internal Popup PopupCategoryColors;
+
+	internal System.Windows.Controls.ListView ListViewColor;
+
+	internal Button ButtonEdit;
+
+	internal Button ButtonCancel;
+
+	private bool _contentLoaded;
+
+	public event Delegates.CategoryEventHandler EditCategory;
+
+	public ObservableCollection<string> ColorCollection => colorCollection;
+
+	public CategoryViewModel CategoryModel
+	{
+		get
+		{
+			return categoryModel;
+		}
+		set
+		{
+			categoryModel = value;
+		}
+	}
+
+	public EditCategoryWindow()
+	{
+		InitializeComponent();
+		Helper.WindowHelper.ApplyStyle(this);
+		string[] array = colors;
+		foreach (string item in array)
+		{
+			colorCollection.Add(item);
+		}
+	}
+
+	private void TextBoxName_Loaded(object sender, RoutedEventArgs args)
+	{
+		Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)delegate
+		{
+			TextBoxName.Select(TextBoxName.Text.Length, 0);
+		});
+	}
+
+	private void ButtonEdit_Click(object sender, RoutedEventArgs args)
+	{
+		string text = TextBoxName.Text;
+		if (!string.IsNullOrWhiteSpace(text))
+		{
+			(sender as FrameworkElement).IsEnabled = false;
+			try
+			{
+				categoryModel.EditCategory(text, color);
+				this.EditCategory?.Invoke(categoryModel);
+			}
+			catch (Exception ex)
+			{
+				Debug.Logs.Print(ex);
+			}
+			Close();
+		}
+	}
+
+	private void ButtonCancel_Click(object sender, RoutedEventArgs args)
+	{
+		Close();
+	}
+
+	private void ButtonChooseColor_Click(object sender, RoutedEventArgs args)
+	{
+		Button button = sender as Button;
+		PopupCategoryColors.VerticalOffset = button.ActualHeight;
+		PopupCategoryColors.IsOpen = true;
+	}
+
+	private void ButtonColor_Click(object sender, RoutedEventArgs args)
+	{
+		PopupCategoryColors.IsOpen = false;
+		if (sender is Button { Tag: string tag } && !string.IsNullOrWhiteSpace(tag))
+		{
+			try
+			{
+				color = ColorTranslator.FromHtml(tag).ToArgb();
+				BrushConverter brushConverter = new BrushConverter();
+				PathColor.Fill = brushConverter.ConvertFrom(tag) as SolidColorBrush;
+			}
+			catch (Exception ex)
+			{
+				Debug.Logs.Print(ex);
+			}
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	public void InitializeComponent()
+	{
+		if (!_contentLoaded)
+		{
+			_contentLoaded = true;
+			Uri resourceLocator = new Uri("/AlvoLio;component/windows/editcategorywindow.xaml", UriKind.Relative);
+			Application.LoadComponent(this, resourceLocator);
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+	{
+		switch (connectionId)
+		{
+		case 1:
+			TextBoxName = (TextBox)target;
+			TextBoxName.Loaded += TextBoxName_Loaded;
+			break;
+		case 2:
+			ButtonChooseColor = (Button)target;
+			ButtonChooseColor.Click += ButtonChooseColor_Click;
+			break;
+		case 3:
+			PathColor = (System.Windows.Shapes.Path)target;
+			break;
+		case 4:
+			PopupCategoryColors = (Popup)target;
+			break;
+		case 5:
+			ListViewColor = (System.Windows.Controls.ListView)target;
+			break;
+		case 7:
+			ButtonEdit = (Button)target;
+			ButtonEdit.Click += ButtonEdit_Click;
+			break;
+		case 8:
+			ButtonCancel = (Button)target;
+			ButtonCancel.Click += ButtonCancel_Click;
+			break;
+		default:
+			_contentLoaded = true;
+			break;
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+	{
+		if (connectionId == 6)
+		{
+			((Button)target).Click += ButtonColor_Click;
+		}
+	}
+}

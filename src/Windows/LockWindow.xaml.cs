@@ -1,0 +1,65 @@
+using AlvoLio.Debug;
+using AlvoLio.Helper;
+using AlvoLio.Properties;
+using AlvoLio.Tray;
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace AlvoLio.Windows
+{
+	/// <summary>
+	/// Interaction logic for LockWindow.xaml
+	/// </summary>
+	public partial class LockWindow : Window
+    {
+        public LockWindow()
+        {
+            InitializeComponent();
+            WindowHelper.ApplyStyle(this);
+        }
+
+        private void PasswordBox_ContentChanged(object sender, RoutedEventArgs args)
+        {
+            if (sender is PasswordBox passwordBox)
+            {
+                string password = passwordBox.Password;
+
+                if (!string.IsNullOrWhiteSpace(password))
+                {
+                    string hashPassword = string.Empty;
+
+                    try
+                    {
+                        hashPassword = Convert.ToBase64String(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password)));
+
+                    }
+                    catch (Exception e)
+                    {
+                        Logs.Print(e);
+                    }
+
+                    if (string.Equals(Settings.Default.Password, hashPassword, StringComparison.Ordinal))
+                    {
+
+                        Close();
+
+                        TrayHelper.GetInstance().OpenMainWindow();
+
+                    }
+
+                }
+
+            }
+
+        }
+
+        private void ButtonQuit_Click(object sender, RoutedEventArgs args)
+        {
+            TrayHelper.GetInstance().Quit();
+        }
+
+    }
+}

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.ObjectModel;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using System.Windows.Media;
+using AlvoLio.Model;
+
+namespace AlvoLio.Windows;
+
+public class SynchronizationTaskWindow : Window, IComponentConnector, IStyleConnector
+{
+	internal ListView ListViewTasks;
+
+	internal RotateTransform RotateState;
+
+	internal Button ButtonRetry;
+
+	private bool _contentLoaded;
+
+	private readonly ObservableCollection<SynchronizationTaskViewModel> itemCollection = new ObservableCollection<SynchronizationTaskViewModel>();
+
+	public ObservableCollection<SynchronizationTaskViewModel> ItemCollection => itemCollection;
+
+	public SynchronizationTaskWindow()
+	{
+		InitializeComponent();
+		Helper.WindowHelper.ApplyStyle(this);
+		Service.SynchronizationService service = Service.SynchronizationService.GetService();
+		service.SynchronizationStarted += delegate
+		{
+			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+			{
+				ButtonRetry.Visibility = Visibility.Hidden;
+			});
+		};
+		service.SynchronizationCompleted += delegate
+		{
+			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+			{
+				int num = 0;
+				foreach (SynchronizationTaskViewModel item2 in itemCollection)
+				{
+					Drive.SynchronizationTask synchronizationTask = item2.SynchronizationTask;
+					if (Drive.SynchronizationTask.STATE_FAILED == synchronizationTask.State)
+					{
+						num++;
+					}
+				}
+				if (num > 0)
+				{
+					ButtonRetry.Visibility = Visibility.Visible;
+					ListViewTasks.Items.Refresh();
+				}
+				else
+				{
+					Close();
+				}
+			});
+		};
+		service.SynchronizationTaskItemBegin += delegate(Drive.SynchronizationTask task)
+		{
+			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+			{
+				if (itemCollection.Count == 0)
+				{
+					foreach (Drive.SynchronizationTask listedTask in service.GetTaskList())
+					{
+						itemCollection.Add(SynchronizationTaskViewModel.Obtain(listedTask));
+					}
+				}
+				foreach (SynchronizationTaskViewModel item in itemCollection)
+				{
+					if (item.SynchronizationTask == task)
+					{
+						item.Refresh();
+					}
+				}
+			});
+		};
+		service.SynchronizationTaskItemEnd += delegate(Drive.SynchronizationTask task)
+		{
+			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+			{
+				if (itemCollection.Count == 0)
+				{
+					foreach (Drive.SynchronizationTask listedTask in service.GetTaskList())
+					{
+						itemCollection.Add(SynchronizationTaskViewModel.Obtain(listedTask));
+					}
+				}
+				foreach (SynchronizationTaskViewModel item in itemCollection)
+				{
+					if (item.SynchronizationTask == task)
+					{
+						item.Refresh();
+					}
+				}
+			});
+		};
+	}
+
+	private void Window_Loaded(object sender, RoutedEventArgs args)
+	{
+		foreach (Drive.SynchronizationTask task in Service.SynchronizationService.GetService().GetTaskList())
+		{
+			itemCollection.Add(SynchronizationTaskViewModel.Obtain(task));
+		}
+	}
+
+	private void Window_Unloaded(object sender, RoutedEventArgs args)
+	{
+		itemCollection.Clear();
+	}
+
+	private void ButtonSynchronizationTask_Click(object sender, RoutedEventArgs args)
+	{
+		if (sender is Button { Tag: SynchronizationTaskViewModel task })
+		{
+		}
+	}
+
+	private void ButtonRetry_Click(object sender, RoutedEventArgs args)
+	{
+		if (sender is Button button)
+		{
+			button.Visibility = Visibility.Hidden;
+		}
+		itemCollection.Clear();
+		AlvoLio.Service.SynchronizationService.GetService().Retry();
+	}
+
+	private void ButtonStop_Click(object sender, RoutedEventArgs args)
+	{
+		if (sender is Button button)
+		{
+			button.IsEnabled = false;
+		}
+		Service.SynchronizationService service = Service.SynchronizationService.GetService();
+		if (service.IsSynchronizing)
+		{
+			service.Stop();
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	public void InitializeComponent()
+	{
+		if (!_contentLoaded)
+		{
+			_contentLoaded = true;
+			Uri resourceLocator = new Uri("/AlvoLio;component/windows/synchronizationtaskwindow.xaml", UriKind.Relative);
+			Application.LoadComponent(this, resourceLocator);
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+	{
+		switch (connectionId)
+		{
+		case 1:
+			((SynchronizationTaskWindow)target).Loaded += Window_Loaded;
+			((SynchronizationTaskWindow)target).Unloaded += Window_Unloaded;
+			break;
+		case 2:
+			ListViewTasks = (ListView)target;
+			break;
+		case 4:
+			RotateState = (RotateTransform)target;
+			break;
+		case 5:
+			ButtonRetry = (Button)target;
+			ButtonRetry.Click += ButtonRetry_Click;
+			break;
+		case 6:
+			((Button)target).Click += ButtonStop_Click;
+			break;
+		default:
+			_contentLoaded = true;
+			break;
+		}
+	}
+
+	[DebuggerNonUserCode]
+	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
+	{
+		if (connectionId == 3)
+		{
+			((Button)target).Click += ButtonSynchronizationTask_Click;
+		}
+	}
+}
