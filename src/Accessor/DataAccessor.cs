@@ -19,7 +19,7 @@ namespace AlvoLio.Accessor
 
         public static string ReplaceHexadecimalSymbols(string text)
         {
-            string re = "[\x00-\x08\x0B\x0C\x0E-\x1F\x26]";
+            string re = "[\x00-\x08\x0B\x0C\x0E-\x1F]";
             return Regex.Replace(text, re, string.Empty, RegexOptions.Compiled);
         }
 

@@ -144,7 +144,7 @@ namespace AlvoLio.Model
         }
 
         /// <summary>
-        /// Creation date only for BY_DATE_CREATED; every other sort type falls back to the
+        /// Creation date only for CREATION; every other sort type falls back to the
         /// modification date.
         /// </summary>
         public long SortedDate
@@ -153,11 +153,11 @@ namespace AlvoLio.Model
             {
                 switch (sortType)
                 {
-                    case SortType.BY_DATE_CREATED:
+                    case SortType.CREATION:
                         {
                             return noteEntity.CreationDate;
                         }
-                    case SortType.BY_DATE_MODIFIED:
+                    case SortType.MODIFICATION:
                     default:
                         {
                             return noteEntity.ModificationDate;

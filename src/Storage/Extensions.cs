@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace AlvoLio.Storage
 {
-    public class Extensions
+    public static class Extensions
     {
 
         public readonly static string TEXT_PACK = ".textpack";
@@ -26,7 +26,7 @@ namespace AlvoLio.Storage
         /// Joins the two verbatim with no dot added, so the extension must carry its own dot. For
         /// example, ("a", ".md") gives "a.md".
         /// </summary>
-        public static string Combine(string name, string extension)
+        public static string Combine(this string name, string extension)
         {
             return name + extension;
         }

@@ -1,0 +1,16 @@
+using AlvoLio.Database;
+using AlvoLio.Storage;
+using Xunit;
+
+namespace AlvoLio.Tests
+{
+    public class SmokeTests
+    {
+        [Fact]
+        public void Home()
+        {
+            Assert.Equal("/tmp/alvolio-tests/home/AlvoLio", DirectoryHelper.GetWorkspace());
+            DatabaseHelper.GetInstance().Initialize();
+        }
+    }
+}
