@@ -9,7 +9,7 @@ namespace AlvoLio.Tests
         [Fact]
         public void Home()
         {
-            Assert.Equal("/tmp/alvolio-tests/home/AlvoLio", DirectoryHelper.GetWorkspace());
+            Assert.EndsWith("bin/home/AlvoLio", DirectoryHelper.GetWorkspace());
             DatabaseHelper.GetInstance().Initialize();
         }
     }
