@@ -16,14 +16,13 @@ namespace AlvoLio.Drive
             return uri.AbsoluteUri;
         }
         /// <summary>
-        /// Joins the scheme and host of the configured URL with the resource's path. The configured
-        /// port is not included.
+        /// Joins the scheme, host and port of the configured URL with the resource's path.
         /// </summary>
         public static string GetUrl(DriveEntity entity, WebDavResource resource)
         {
             Uri uri = new Uri(entity.Url);
 
-            return uri.Scheme + "://" + uri.Host + resource.Uri;
+            return uri.Scheme + "://" + uri.Authority + resource.Uri;
         }
         public static string Encode(string url)
         {

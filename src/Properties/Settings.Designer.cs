@@ -321,5 +321,29 @@ namespace AlvoLio.Properties {
                 this["WindowLayoutStyle"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool AutomaticallySynchronize {
+            get {
+                return ((bool)(this["AutomaticallySynchronize"]));
+            }
+            set {
+                this["AutomaticallySynchronize"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public long LastSynchronized {
+            get {
+                return ((long)(this["LastSynchronized"]));
+            }
+            set {
+                this["LastSynchronized"] = value;
+            }
+        }
     }
 }

@@ -39,8 +39,9 @@ namespace AlvoLio.Drive.Accessor
         }
 
         /// <summary>
-        /// Must run before any other member, because client stays null until here. The Mkcol result
-        /// is not inspected, so a folder that already exists does not stop initialization.
+        /// Must run before any other member, because client stays null until here. The Mkcol is
+        /// waited for, so the folder exists before the first upload; its result is not inspected,
+        /// so a folder that already exists does not stop initialization.
         /// </summary>
         public override void Initialize()
         {
@@ -50,7 +51,7 @@ namespace AlvoLio.Drive.Accessor
                 Credentials = new NetworkCredential(driveEntity.Account, driveEntity.Password)
             };
             client = new WebDavClient(clientParams);
-            client.Mkcol(driveEntity.Url + synchronizationDirectory);
+            client.Mkcol(driveEntity.Url + synchronizationDirectory).Wait();
 
             // Unix milliseconds, the same unit List uses for ModificationDate.
             initializationTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
@@ -72,7 +73,7 @@ namespace AlvoLio.Drive.Accessor
                     // skipped.
                     if (attributes.DisplayName.EndsWith(Extensions.DELETED, StringComparison.OrdinalIgnoreCase))
                     {
-                        client.Delete(SardineHelper.GetUrl(driveEntity, attributes));
+                        client.Delete(SardineHelper.GetUrl(driveEntity, attributes)).Wait();
                     }
                 }
                 catch (Exception e)
@@ -206,7 +207,7 @@ namespace AlvoLio.Drive.Accessor
             string url = SardineHelper.GetUrl(driveEntity, item.Resource);
             string parent = SardineHelper.GetParent(url);
             string destination = parent + "/" + name;
-            client.Move(url, destination);
+            client.Move(url, destination).Wait();
         }
 
         /// <summary>
@@ -230,7 +231,8 @@ namespace AlvoLio.Drive.Accessor
 
         /// <summary>
         /// Puts the file into the synchronization folder under its local name, replacing a remote
-        /// file with the same name.
+        /// file with the same name. The client answers an HTTP error instead of throwing it, so a
+        /// refused upload is thrown here to reach the caller.
         /// </summary>
         public override void UploadToSynchronizedFolder(string path, CustomProperty property, string mimeType)
         {
@@ -240,7 +242,11 @@ namespace AlvoLio.Drive.Accessor
             {
                 try
                 {
-                    this.client.PutFile(erl, fileStream, mimeType).Wait();
+                    WebDavResponse response = this.client.PutFile(erl, fileStream, mimeType).Result;
+                    if (!response.IsSuccessful)
+                    {
+                        throw new WebException(response.StatusCode + " " + response.Description);
+                    }
                 }
                 catch (Exception e)
                 {
