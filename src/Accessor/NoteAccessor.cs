@@ -235,7 +235,7 @@ namespace AlvoLio.Accessor
         public List<NoteEntity> Query(string keywords)
         {
             StringBuilder sql = new StringBuilder();
-            sql.Append("SELECT * FROM ").Append(Tables.NOTE).Append(" WHERE trashed = false AND deleted = false AND text LIKE '%").Append(EscapeKeywords(keywords)).Append("%'").Append(BuildOrder());
+            sql.Append("SELECT * FROM ").Append(Tables.NOTE).Append(" WHERE trashed = false AND deleted = false AND text LIKE '%").Append(EscapeKeywords(keywords)).Append("%' ESCAPE '/'").Append(BuildOrder());
 
             List<NameValueCollection> result = DatabaseHelper.GetInstance().ExecuteQuery(sql.ToString());
 
