@@ -47,7 +47,7 @@ namespace AlvoLio.Model
             set
             {
                 noteEntity = value;
-                OnPropertyChanged("noteEntity");
+                OnPropertyChanged(nameof(NoteEntity));
             }
         }
 
@@ -196,7 +196,7 @@ namespace AlvoLio.Model
             set
             {
                 metadataVisibility = value;
-                OnPropertyChanged("metadataVisibility");
+                OnPropertyChanged(nameof(MetadataVisibility));
             }
         }
 
@@ -209,7 +209,7 @@ namespace AlvoLio.Model
             set
             {
                 keywords = value;
-                OnPropertyChanged("keywords");
+                OnPropertyChanged(nameof(Keywords));
             }
         }
 
@@ -222,7 +222,7 @@ namespace AlvoLio.Model
             set
             {
                 isSelected = value;
-                OnPropertyChanged("isSelected");
+                OnPropertyChanged(nameof(IsSelected));
             }
         }
 
@@ -235,7 +235,7 @@ namespace AlvoLio.Model
             set
             {
                 isChecked = value;
-                OnPropertyChanged("isChecked");
+                OnPropertyChanged(nameof(IsChecked));
             }
         }
 
@@ -248,7 +248,7 @@ namespace AlvoLio.Model
             set
             {
                 sortType = value;
-                OnPropertyChanged("sortType");
+                OnPropertyChanged(nameof(SortType));
             }
         }
 

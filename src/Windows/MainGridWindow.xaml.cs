@@ -1,0 +1,11 @@
+namespace AlvoLio.Windows
+{
+    public partial class MainGridWindow : MainWindow
+    {
+        public MainGridWindow()
+        {
+            InitializeComponent();
+            Join();
+        }
+    }
+}

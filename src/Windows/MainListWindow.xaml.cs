@@ -1,0 +1,11 @@
+namespace AlvoLio.Windows
+{
+    public partial class MainListWindow : MainWindow
+    {
+        public MainListWindow()
+        {
+            InitializeComponent();
+            Join();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace AlvoLio.Windows
+{
+    public partial class MainMenuWindow : MainWindow
+    {
+        public MainMenuWindow()
+        {
+            InitializeComponent();
+            Join();
+        }
+    }
+}
