@@ -11,9 +11,9 @@ namespace AlvoLio.Network
 {
     public class Validator
     {
-        private static readonly string url = "https://203.0.113.10:8443/cocoa";
-        private static readonly string activateUrl = url + "/activation?action=activate";
-        private static readonly string deactivateUrl = url + "/activation?action=deactivate";
+        private static string url => Properties.Settings.Default.LicenceServerUrl;
+        private static string activateUrl => url + "/activation?action=activate";
+        private static string deactivateUrl => url + "/activation?action=deactivate";
         
         public static string Activate(string code)
         {

@@ -321,5 +321,17 @@ namespace AlvoLio.Properties {
                 this["WindowLayoutStyle"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://203.0.113.10:8443/cocoa")]
+        public string LicenceServerUrl {
+            get {
+                return ((string)(this["LicenceServerUrl"]));
+            }
+            set {
+                this["LicenceServerUrl"] = value;
+            }
+        }
     }
 }
