@@ -71,7 +71,8 @@ namespace AlvoLio.Windows
             set
             {
                 activationCodeModel = value;
-                OnPropertyChanged("activationCodeModel");
+                OnPropertyChanged("ActivationCodeModel");
+                OnPropertyChanged("ActivationCodeImage");
             }
         }
 
@@ -84,7 +85,7 @@ namespace AlvoLio.Windows
             set
             {
                 isPurchased = value;
-                OnPropertyChanged("isPurchased");
+                OnPropertyChanged("IsPurchased");
             }
         }
 
@@ -97,7 +98,7 @@ namespace AlvoLio.Windows
             set
             {
                 isActivated = value;
-                OnPropertyChanged("isActivated");
+                OnPropertyChanged("IsActivated");
             }
         }
 
