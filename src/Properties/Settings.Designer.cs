@@ -324,6 +324,18 @@ namespace AlvoLio.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://203.0.113.10:8443/cocoa")]
+        public string LicenceServerUrl {
+            get {
+                return ((string)(this["LicenceServerUrl"]));
+            }
+            set {
+                this["LicenceServerUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool AutomaticallySynchronize {
             get {
