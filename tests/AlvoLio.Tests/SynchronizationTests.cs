@@ -165,7 +165,7 @@ namespace AlvoLio.Tests
             DeleteDrives(drive);
 
             NoteEntity local = new QueryManager().List().Find(n => n.Id == noteEntity.Id);
-            Assert.Equal("newer", local.Text);
+            Assert.Equal("newer text", local.Text);
         }
 
         [Fact]
