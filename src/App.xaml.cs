@@ -221,6 +221,11 @@ namespace AlvoLio
             SetCulture();
             DirectoryHelper.ResetWorkspace();
             InitializeDatabase();
+            // With the automatic-sync setting on, a synchronization starts with the program.
+            if (Settings.Default.AutomaticallySynchronize && (Premium.IsActivated() || Premium.IsPurchased()) && NetworkInterface.GetIsNetworkAvailable())
+            {
+                Service.SynchronizationService.GetService().Start();
+            }
             TrayHelper trayHelper = TrayHelper.GetInstance();
             trayHelper.Initialize();
             string[] args2 = args.Args;

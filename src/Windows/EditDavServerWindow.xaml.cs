@@ -25,6 +25,8 @@ namespace AlvoLio.Windows
             set
             {
                 driveModel = value;
+                // The text boxes start with the drive's url, account and password.
+                DataContext = value;
             }
         }
 

@@ -1,26 +1,13 @@
 using System;
 using System.Collections.ObjectModel;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Markup;
-using System.Windows.Media;
 using AlvoLio.Model;
 
 namespace AlvoLio.Windows;
 
-public class SynchronizationTaskWindow : Window, IComponentConnector, IStyleConnector
+public partial class SynchronizationTaskWindow : Window
 {
-	internal ListView ListViewTasks;
-
-	internal RotateTransform RotateState;
-
-	internal Button ButtonRetry;
-
-	private bool _contentLoaded;
-
 	private readonly ObservableCollection<SynchronizationTaskViewModel> itemCollection = new ObservableCollection<SynchronizationTaskViewModel>();
 
 	public ObservableCollection<SynchronizationTaskViewModel> ItemCollection => itemCollection;
@@ -105,9 +92,13 @@ public class SynchronizationTaskWindow : Window, IComponentConnector, IStyleConn
 
 	private void Window_Loaded(object sender, RoutedEventArgs args)
 	{
-		foreach (Drive.SynchronizationTask task in Service.SynchronizationService.GetService().GetTaskList())
+		// The first task event may have filled the list already.
+		if (itemCollection.Count == 0)
 		{
-			itemCollection.Add(SynchronizationTaskViewModel.Obtain(task));
+			foreach (Drive.SynchronizationTask task in Service.SynchronizationService.GetService().GetTaskList())
+			{
+				itemCollection.Add(SynchronizationTaskViewModel.Obtain(task));
+			}
 		}
 	}
 
@@ -143,59 +134,6 @@ public class SynchronizationTaskWindow : Window, IComponentConnector, IStyleConn
 		if (service.IsSynchronizing)
 		{
 			service.Stop();
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (!_contentLoaded)
-		{
-			_contentLoaded = true;
-			Uri resourceLocator = new Uri("/AlvoLio;component/windows/synchronizationtaskwindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			((SynchronizationTaskWindow)target).Loaded += Window_Loaded;
-			((SynchronizationTaskWindow)target).Unloaded += Window_Unloaded;
-			break;
-		case 2:
-			ListViewTasks = (ListView)target;
-			break;
-		case 4:
-			RotateState = (RotateTransform)target;
-			break;
-		case 5:
-			ButtonRetry = (Button)target;
-			ButtonRetry.Click += ButtonRetry_Click;
-			break;
-		case 6:
-			((Button)target).Click += ButtonStop_Click;
-			break;
-		default:
-			_contentLoaded = true;
-			break;
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-	{
-		if (connectionId == 3)
-		{
-			((Button)target).Click += ButtonSynchronizationTask_Click;
 		}
 	}
 }

@@ -1,33 +1,15 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 using System.Windows.Threading;
 
 namespace AlvoLio.Windows;
 
-public class SynchronizationWindow : Window, IComponentConnector, IStyleConnector
+public partial class SynchronizationWindow : Window
 {
-	internal ToggleButton ToggleButtonAutomaticallySynchronize;
-
-	internal TextBlock TextBlockLastSynchronized;
-
-	internal ListView ListViewDrives;
-
-	internal Button ButtonAdd;
-
-	internal Button ButtonSynchronize;
-
-	internal Button ButtonDone;
-
-	private bool _contentLoaded;
-
 	private readonly System.Collections.ObjectModel.ObservableCollection<AlvoLio.Model.DriveViewModel> driveModelCollection = new System.Collections.ObjectModel.ObservableCollection<AlvoLio.Model.DriveViewModel>();
 
 	public System.Collections.ObjectModel.ObservableCollection<AlvoLio.Model.DriveViewModel> DriveModelCollection => driveModelCollection;
@@ -41,6 +23,24 @@ public class SynchronizationWindow : Window, IComponentConnector, IStyleConnecto
 	private void Window_Loaded(object sender, RoutedEventArgs args)
 	{
 		Refresh();
+		ShowLastSynchronized();
+	}
+
+	/// <summary>
+	/// Keeps the automatic-sync toggle, which is bound to the settings.
+	/// </summary>
+	private void Window_Closed(object sender, EventArgs args)
+	{
+		Properties.Settings.Default.Save();
+	}
+
+	/// <summary>
+	/// Shows when the last synchronization completed; blank before the first.
+	/// </summary>
+	private void ShowLastSynchronized()
+	{
+		long lastSynchronized = Properties.Settings.Default.LastSynchronized;
+		TextBlockLastSynchronized.Text = lastSynchronized > 0 ? Helper.DateTimeHelper.Format(lastSynchronized, "F") : string.Empty;
 	}
 
 	private void ButtonAdd_Click(object sender, RoutedEventArgs args)
@@ -71,7 +71,17 @@ public class SynchronizationWindow : Window, IComponentConnector, IStyleConnecto
 			AlvoLio.Service.SynchronizationService service = AlvoLio.Service.SynchronizationService.GetService();
 			if (!service.IsSynchronizing && NetworkInterface.GetIsNetworkAvailable())
 			{
+				// Made before the start, so that it hears the end of even a short synchronization.
+				SynchronizationTaskWindow window = new SynchronizationTaskWindow
+				{
+					Owner = this
+				};
+				window.Closed += delegate
+				{
+					ShowLastSynchronized();
+				};
 				service.Start();
+				window.Show();
 			}
 		}
 	}
@@ -302,74 +312,6 @@ public class SynchronizationWindow : Window, IComponentConnector, IStyleConnecto
 		else
 		{
 			toggleButton.IsChecked = false;
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (!_contentLoaded)
-		{
-			_contentLoaded = true;
-			Uri resourceLocator = new Uri("/AlvoLio;component/windows/synchronizationwindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			((SynchronizationWindow)target).Loaded += Window_Loaded;
-			break;
-		case 2:
-			ToggleButtonAutomaticallySynchronize = (ToggleButton)target;
-			ToggleButtonAutomaticallySynchronize.Checked += ToggleButtonAutomaticallySynchronize_Checked;
-			break;
-		case 3:
-			TextBlockLastSynchronized = (TextBlock)target;
-			break;
-		case 4:
-			ListViewDrives = (ListView)target;
-			break;
-		case 6:
-			((MenuItem)target).Click += MenuItemEdit_Click;
-			break;
-		case 7:
-			((MenuItem)target).Click += MenuItemDelete_Click;
-			break;
-		case 8:
-			ButtonAdd = (Button)target;
-			ButtonAdd.Click += ButtonAdd_Click;
-			break;
-		case 9:
-			ButtonSynchronize = (Button)target;
-			ButtonSynchronize.Click += ButtonSynchronizeNow_Click;
-			break;
-		case 10:
-			ButtonDone = (Button)target;
-			ButtonDone.Click += ButtonDone_Click;
-			break;
-		default:
-			_contentLoaded = true;
-			break;
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-	{
-		if (connectionId == 5)
-		{
-			((ToggleButton)target).Checked += ToggleButtonDrive_Checked;
-			((ToggleButton)target).Unchecked += ToggleButtonDrive_Unchecked;
 		}
 	}
 }
