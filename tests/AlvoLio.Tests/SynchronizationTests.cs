@@ -107,17 +107,16 @@ namespace AlvoLio.Tests
         }
 
         /// <summary>
-        /// Runs start (Start or Retry) and waits for the end of the synchronization, then deletes
-        /// the drives, so that the next test syncs only its own.
+        /// Starts (or retries) a synchronization and waits for its end.
         /// </summary>
-        private static List<SynchronizationTask> Synchronize(Action<SynchronizationService> start)
+        private static List<SynchronizationTask> Synchronize(bool retry = false)
         {
             SynchronizationService service = SynchronizationService.GetService();
             using (ManualResetEventSlim completed = new ManualResetEventSlim())
             {
                 SynchronizationEventHandler handler = task => completed.Set();
                 service.SynchronizationCompleted += handler;
-                start(service);
+                if (retry) service.Retry(); else service.Start();
                 bool done = completed.Wait(TimeSpan.FromSeconds(60));
                 service.SynchronizationCompleted -= handler;
                 Assert.True(done);
@@ -125,12 +124,12 @@ namespace AlvoLio.Tests
             return service.GetTaskList();
         }
 
+        /// <summary>
+        /// So that the next test syncs with its own drives only.
+        /// </summary>
         private static void DeleteDrives(params DriveEntity[] drives)
         {
-            foreach (DriveEntity driveEntity in drives)
-            {
-                DriveManager.GetInstance().Delete(driveEntity);
-            }
+            Array.ForEach(drives, DriveManager.GetInstance().Delete);
         }
 
         [Fact]
@@ -140,7 +139,7 @@ namespace AlvoLio.Tests
             NoteEntity second = AddNote("second", SerializableEntity.GenerateId());
             DriveEntity drive = AddDrive("P");
 
-            List<SynchronizationTask> tasks = Synchronize(service => service.Start());
+            List<SynchronizationTask> tasks = Synchronize();
             DeleteDrives(drive);
 
             Assert.Equal(SynchronizationTask.STATE_SUCCEEDED, Assert.Single(tasks).State);
@@ -153,7 +152,7 @@ namespace AlvoLio.Tests
         {
             NoteEntity noteEntity = AddNote("older", DateTimeOffset.Now.AddHours(-1).ToUnixTimeMilliseconds());
             DriveEntity drive = AddDrive("P");
-            Synchronize(service => service.Start());
+            Synchronize();
 
             // Another device's newer copy of the note, put on the server.
             NoteEntity newer = new NoteEntity(noteEntity.Id) { FolderId = noteEntity.FolderId, Text = "newer text" };
@@ -161,7 +160,7 @@ namespace AlvoLio.Tests
             accessor.Initialize();
             accessor.UploadToSynchronizedFolder(TextBundleWrapper.Pack(newer), new CustomProperty(), "application/zip");
 
-            Synchronize(service => service.Start());
+            Synchronize();
             DeleteDrives(drive);
 
             NoteEntity local = new QueryManager().List().Find(n => n.Id == noteEntity.Id);
@@ -173,12 +172,12 @@ namespace AlvoLio.Tests
         {
             NoteEntity noteEntity = AddNote("deleted", SerializableEntity.GenerateId());
             DriveEntity drive = AddDrive("P");
-            Synchronize(service => service.Start());
+            Synchronize();
             Assert.True(File.Exists(RemotePath(noteEntity)));
 
             NoteManager.GetInstance().Trash(noteEntity);
             NoteManager.GetInstance().Delete(noteEntity);
-            Synchronize(service => service.Start());
+            Synchronize();
             DeleteDrives(drive);
 
             Assert.Empty(Directory.GetFiles(Path.Combine(server.Root, "AlvoLio"), noteEntity.Identifier + "*"));
@@ -191,11 +190,11 @@ namespace AlvoLio.Tests
             DriveEntity refused = AddDrive("wrong");
             DriveEntity accepted = AddDrive("P");
 
-            List<SynchronizationTask> tasks = Synchronize(service => service.Start());
+            List<SynchronizationTask> tasks = Synchronize();
             Assert.Equal(new[] { SynchronizationTask.STATE_FAILED, SynchronizationTask.STATE_SUCCEEDED }, tasks.ConvertAll(task => task.State));
 
             refused.Password = "P";
-            tasks = Synchronize(service => service.Retry());
+            tasks = Synchronize(true);
             DeleteDrives(refused, accepted);
 
             Assert.All(tasks, task => Assert.Equal(SynchronizationTask.STATE_SUCCEEDED, task.State));
