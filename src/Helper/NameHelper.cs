@@ -57,7 +57,7 @@ namespace AlvoLio.Helper
             var name = Path.GetFileName(path);
             if (path.Length > 259)
             {
-                name = name.Substring(name.Length - (name.Length > 20 ? 20 : 0));
+                name = name.Substring(name.Length - (name.Length > 20 ? 20 : name.Length));
                 path = Path.Combine(Path.GetDirectoryName(path), name);
             }
             if (name.Contains("(") || name.Contains(")"))
