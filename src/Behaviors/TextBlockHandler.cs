@@ -15,7 +15,7 @@ namespace AlvoLio.Behaviors
     public class TextBlockHandler
     {
         public static readonly DependencyProperty FormattedTextProperty = DependencyProperty.RegisterAttached(
-            nameof(FormattedText),
+            "FormattedText",
             typeof(string),
             typeof(TextBlockHandler),
             new UIPropertyMetadata(string.Empty, FormattedTextChanged));

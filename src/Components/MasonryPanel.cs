@@ -14,7 +14,7 @@ namespace AlvoLio.Components
         public static readonly DependencyProperty ColumnWidthProperty = DependencyProperty.RegisterAttached(
             nameof(ColumnWidth),
             typeof(double),
-            typeof(VirtualizingUniformGridPanel),
+            typeof(MasonryPanel),
             new FrameworkPropertyMetadata(
                 200.0,
                 FrameworkPropertyMetadataOptions.AffectsMeasure
