@@ -48,6 +48,12 @@ namespace AlvoLio.Windows
             InitializeComponent();
             WindowHelper.BindSystemCommand(this);
             WindowHelper.ApplyStyle(this);
+            // Starts with the print settings the options below write; each selection applies its own.
+            this.ComboBoxFontFamily.SelectedValue = Settings.Default.PrintPreviewFontFamily;
+            this.ComboBoxFontSize.SelectedValue = Convert.ToString(Settings.Default.PrintPreviewFontSize);
+            this.ComboBoxTextAlignment.SelectedValue = Settings.Default.PrintPreviewTextAlignment;
+            this.RichTextBoxContent.Document.LineHeight = Settings.Default.PrintPreviewLineHeight;
+            this.ToggleButtonDate.IsChecked = Settings.Default.PrintPreviewShowDate;
         }
 
         public PrintPreviewWindow(NoteViewModel noteModel) : this()
