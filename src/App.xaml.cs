@@ -223,6 +223,7 @@ namespace AlvoLio
             InitializeDatabase();
             TrayHelper trayHelper = TrayHelper.GetInstance();
             trayHelper.Initialize();
+            trayHelper.Show();
             string[] args2 = args.Args;
             // When files are passed in, only notes open and StartupUri stays unset, so no main
             // window appears.
