@@ -20,6 +20,7 @@ namespace AlvoLio.Windows
             set
             {
                 message = value;
+                TextBlockMessage.Text = value;
             }
         }
 

@@ -44,9 +44,12 @@ namespace AlvoLio.Windows
                     if (string.Equals(Settings.Default.Password, hashPassword, StringComparison.Ordinal))
                     {
 
-                        Close();
-
+                        // The main window opens first, since closing the last window shuts the
+                        // application down; with MainWindow cleared, the new window takes it.
+                        Application.Current.MainWindow = null;
                         TrayHelper.GetInstance().OpenMainWindow();
+
+                        Close();
 
                     }
 

@@ -19,7 +19,7 @@ namespace AlvoLio.Windows
         public string Message
         {
             get { return message; }
-            set { message = value; }
+            set { message = value; TextBlockMessage.Text = value; }
         }
 
         /// <summary>

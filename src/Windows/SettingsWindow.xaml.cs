@@ -26,6 +26,12 @@ namespace AlvoLio.Windows
             // named elements already exist.
             WindowHelper.BindSystemCommand(this);
             WindowHelper.ApplyStyle(this);
+            // Starts with the stored choices; the selection handlers find each of them unchanged.
+            this.ComboBoxLanguage.SelectedValue = Settings.Default.CurrentLanguage;
+            this.ComboBoxWindowLayoutStyle.SelectedIndex = Settings.Default.WindowLayoutStyle;
+            this.ComboBoxFontFamily.SelectedValue = Settings.Default.FontFamily;
+            this.ComboBoxFontSize.SelectedValue = Settings.Default.FontSize.ToString();
+            this.ToggleButtonPasswordLock.IsChecked = !string.IsNullOrWhiteSpace(Settings.Default.Password);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
