@@ -100,7 +100,7 @@ namespace AlvoLio.Model
             // A null colour keeps the existing one, while the name is always overwritten.
             categoryEntity.Color = color ?? categoryEntity.Color;
             CategoryManager.GetInstance().Update(categoryEntity);
-            OnPropertyChanged("categoryEntity");
+            OnPropertyChanged("CategoryEntity");
         }
 
         public void ToggleCategory(DependencyObject dependencyObject, bool saveState)
@@ -142,7 +142,7 @@ namespace AlvoLio.Model
             set
             {
                 isSelected = value;
-                OnPropertyChanged("isSelected");
+                OnPropertyChanged("IsSelected");
             }
         }
 

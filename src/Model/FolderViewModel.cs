@@ -56,7 +56,7 @@ namespace AlvoLio.Model
             set
             {
                 isSelected = value;
-                OnPropertyChanged(nameof(isSelected));
+                OnPropertyChanged(nameof(IsSelected));
             }
         }
 

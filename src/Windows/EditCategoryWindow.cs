@@ -1,13 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
-using System.CodeDom.Compiler;
-using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
@@ -15,7 +11,7 @@ using AlvoLio.Model;
 
 namespace AlvoLio.Windows;
 
-public class EditCategoryWindow : Window, IComponentConnector, IStyleConnector
+public partial class EditCategoryWindow : Window
 {
 	private CategoryViewModel categoryModel;
 
@@ -28,22 +24,6 @@ public class EditCategoryWindow : Window, IComponentConnector, IStyleConnector
 		"#2AA3EF", "#FF5A7C", "#57C2FB", "#8C6991", "#F8A942", "#164B5E", "#DB4D52", "#008C8C", "#F87489", "#16D6D9",
 		"#E62565", "#00BEA5", "#607D8B", "#B3346C"
 	};
-
-	internal TextBox TextBoxName;
-
-	internal Button ButtonChooseColor;
-
-	internal System.Windows.Shapes.Path PathColor;
-
-	internal Popup PopupCategoryColors;
-
-	internal System.Windows.Controls.ListView ListViewColor;
-
-	internal Button ButtonEdit;
-
-	internal Button ButtonCancel;
-
-	private bool _contentLoaded;
 
 	public event Delegates.CategoryEventHandler EditCategory;
 
@@ -126,67 +106,6 @@ public class EditCategoryWindow : Window, IComponentConnector, IStyleConnector
 			{
 				Debug.Logs.Print(ex);
 			}
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	public void InitializeComponent()
-	{
-		if (!_contentLoaded)
-		{
-			_contentLoaded = true;
-			Uri resourceLocator = new Uri("/AlvoLio;component/windows/editcategorywindow.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocator);
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-	{
-		switch (connectionId)
-		{
-		case 1:
-			TextBoxName = (TextBox)target;
-			TextBoxName.Loaded += TextBoxName_Loaded;
-			break;
-		case 2:
-			ButtonChooseColor = (Button)target;
-			ButtonChooseColor.Click += ButtonChooseColor_Click;
-			break;
-		case 3:
-			PathColor = (System.Windows.Shapes.Path)target;
-			break;
-		case 4:
-			PopupCategoryColors = (Popup)target;
-			break;
-		case 5:
-			ListViewColor = (System.Windows.Controls.ListView)target;
-			break;
-		case 7:
-			ButtonEdit = (Button)target;
-			ButtonEdit.Click += ButtonEdit_Click;
-			break;
-		case 8:
-			ButtonCancel = (Button)target;
-			ButtonCancel.Click += ButtonCancel_Click;
-			break;
-		default:
-			_contentLoaded = true;
-			break;
-		}
-	}
-
-	[DebuggerNonUserCode]
-	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-	{
-		if (connectionId == 6)
-		{
-			((Button)target).Click += ButtonColor_Click;
 		}
 	}
 }
