@@ -32,7 +32,7 @@ namespace AlvoLio.Windows
         {
             InitializeComponent();
 
-            this.ApplyStyle();
+            WindowHelper.ApplyStyle(this);
 
             // Register the collection before the background task below starts adding to it.
             // Otherwise WPF rejects change notifications raised off the UI thread. Afterwards, the

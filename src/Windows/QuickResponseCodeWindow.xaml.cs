@@ -45,6 +45,7 @@ namespace AlvoLio.Windows
                     MemoryStream stream = new MemoryStream();
 
                     bitmap.Save(stream, ImageFormat.Png);
+                    stream.Position = 0;
                     image.StreamSource = stream;
                 }
                 catch (Exception e)
@@ -68,6 +69,7 @@ namespace AlvoLio.Windows
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs args)
         {
+            Close();
         }
     }
 }
