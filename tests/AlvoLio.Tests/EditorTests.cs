@@ -1,5 +1,4 @@
 using System.IO;
-using AlvoLio.Database;
 using AlvoLio.Entity;
 using AlvoLio.Export;
 using AlvoLio.Manager;
@@ -38,9 +37,8 @@ namespace AlvoLio.Tests
         [Fact]
         public void SavedNoteIsReadBackWithItsBundle()
         {
-            DatabaseHelper.GetInstance().Initialize();
-            NoteEntity noteEntity = new NoteEntity(SerializableEntity.GenerateId()) { Text = "old" };
-            NoteManager.GetInstance().Add(noteEntity);
+            Workspace.Open();
+            NoteEntity noteEntity = Workspace.NewNote(Workspace.NewFolder("Editor"), "old");
 
             // As the editor saves an edit: styles, plain text and a new modification date.
             string styles = "<FlowDocument><Paragraph>new text</Paragraph></FlowDocument>";
