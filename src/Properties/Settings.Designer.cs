@@ -321,5 +321,77 @@ namespace AlvoLio.Properties {
                 this["WindowLayoutStyle"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public long GoogleDriveAuthorizationDate {
+            get {
+                return ((long)(this["GoogleDriveAuthorizationDate"]));
+            }
+            set {
+                this["GoogleDriveAuthorizationDate"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string GoogleDriveCredentials {
+            get {
+                return ((string)(this["GoogleDriveCredentials"]));
+            }
+            set {
+                this["GoogleDriveCredentials"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string GoogleDriveRefreshToken {
+            get {
+                return ((string)(this["GoogleDriveRefreshToken"]));
+            }
+            set {
+                this["GoogleDriveRefreshToken"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public long DropboxAuthorizationDate {
+            get {
+                return ((long)(this["DropboxAuthorizationDate"]));
+            }
+            set {
+                this["DropboxAuthorizationDate"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string DropboxCredentials {
+            get {
+                return ((string)(this["DropboxCredentials"]));
+            }
+            set {
+                this["DropboxCredentials"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string DropboxRefreshToken {
+            get {
+                return ((string)(this["DropboxRefreshToken"]));
+            }
+            set {
+                this["DropboxRefreshToken"] = value;
+            }
+        }
     }
 }
