@@ -33,8 +33,8 @@ namespace AlvoLio.Network
 
         /// <summary>
         /// Returns at once; listening, sign-in and the token exchange run on a thread-pool
-        /// thread. A failure (the address in use, no code in the redirect, a refused exchange) is logged and stores
-        /// nothing.
+        /// thread. A failure (the port in use, no code in the redirect, a refused exchange) is
+        /// logged and stores nothing; a sign-in never finished keeps the port.
         /// </summary>
         public void Start()
         {
@@ -43,7 +43,8 @@ namespace AlvoLio.Network
                 HttpListener listener = new HttpListener();
                 try
                 {
-                    listener.Prefixes.Add(redirectUri.TrimEnd('/') + "/");
+                    // The whole port, so the redirect is taken whatever its path.
+                    listener.Prefixes.Add(new Uri(redirectUri).GetLeftPart(UriPartial.Authority) + "/");
                     listener.Start();
                     Process.Start(BuildAuthorizationUrl());
                     HttpListenerContext context = listener.GetContext();

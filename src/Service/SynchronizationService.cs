@@ -1,7 +1,9 @@
+using AlvoLio.Common;
 using AlvoLio.Debug;
 using AlvoLio.Delegates;
 using AlvoLio.Drive;
 using AlvoLio.Drive.Accessor;
+using AlvoLio.Drive.Authorization;
 using AlvoLio.Entity;
 using AlvoLio.Manager;
 using AlvoLio.Properties;
@@ -97,7 +99,8 @@ namespace AlvoLio.Service
         }
 
         /// <summary>
-        /// One task per enabled drive: each WebDAV drive that DriveManager lists as enabled.
+        /// One task per enabled drive: each WebDAV drive that DriveManager lists as enabled, then
+        /// Google Drive, Dropbox and OneDrive, each when its sign-in is valid.
         /// </summary>
         private List<SynchronizationTask> ListTasks()
         {
@@ -109,7 +112,18 @@ namespace AlvoLio.Service
                     list.Add(new TaskItem<WebDavResource>(driveEntity.Url, new SardineAccessor(driveEntity)));
                 }
             }
-            // Google Drive, Dropbox and OneDrive join here, each when its authenticator is valid.
+            if (GoogleDriveAuthenticator.IsValid())
+            {
+                list.Add(new TaskItem<Google.Apis.Drive.v3.Data.File>(Constants.GoogleDrive, new GoogleDriveAccessor()));
+            }
+            if (DropboxAuthenticator.IsValid())
+            {
+                list.Add(new TaskItem<Dropbox.Api.Files.Metadata>(Constants.Dropbox, new DropboxAccessor()));
+            }
+            if (OneDriveAuthenticator.IsValid())
+            {
+                list.Add(new TaskItem<Microsoft.Graph.DriveItem>(Constants.OneDrive, new OneDriveAccessor()));
+            }
             return list;
         }
 

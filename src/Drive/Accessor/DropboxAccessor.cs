@@ -338,9 +338,7 @@ namespace AlvoLio.Drive.Accessor
                         item.Name = file.Name;
                         item.Length = (long)file.Size;
                         item.EntityTag = file.ContentHash;
-                        // Uses only the date part of ClientModified, so the time of day is dropped
-                        // from the stored modification date.
-                        item.ModificationDate = new DateTimeOffset(file.ClientModified.Date).ToUnixTimeMilliseconds();
+                        item.ModificationDate = new DateTimeOffset(file.ClientModified).ToUnixTimeMilliseconds();
                         CustomProperty property = new CustomProperty
                         {
                             ModificationDate = item.ModificationDate
