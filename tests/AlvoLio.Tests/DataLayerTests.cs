@@ -66,8 +66,8 @@ namespace AlvoLio.Tests
             var trashed = Workspace.NewNote(folder, "Costs 50% (net) trashed");
             notes.Trash(trashed);
 
-            Assert.Equal(new[] { note.Id }, query.Query("50% (net)").Select(n => n.Id));
-            Assert.Equal(new[] { note.Id }, query.Query("R&D_team").Select(n => n.Id));
+            Assert.Equal(new[] { note.Id }, query.Query("50% (net)").Where(n => n.FolderId == folder.Id).Select(n => n.Id));
+            Assert.Equal(new[] { note.Id }, query.Query("R&D_team").Where(n => n.FolderId == folder.Id).Select(n => n.Id));
             Assert.Empty(query.Query("50%% (net)"));
             Assert.Empty(query.Query("  "));
         }

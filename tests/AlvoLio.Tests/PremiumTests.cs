@@ -1,7 +1,10 @@
 using AlvoLio.Entity;
 using AlvoLio.Network;
 using AlvoLio.Properties;
+using AlvoLio.Purchase;
 using AlvoLio.Stubs;
+using System;
+using Windows.Services.Store;
 using Xunit;
 
 namespace AlvoLio.Tests
@@ -28,7 +31,30 @@ namespace AlvoLio.Tests
                 Settings.Default.LicenceServerUrl = server.Url;
                 AssertRefused(Validator.Activate("PREMIUM-CODE-0001"));
                 Assert.Equal(string.Empty, Settings.Default.ActivationCredentials);
+                Assert.False(Premium.IsActivated());
             }
+        }
+
+        [Fact]
+        public void PurchaseThroughTheStoreIsNotPurchased()
+        {
+            var product = new StoreProduct("9PREMIUM0001", "Durable", "Premium", "Premium features", "$9.99");
+            StoreContext.Products.Add(product);
+            var helper = MicrosoftStoreHelper.GetInstance();
+            Assert.Contains(product, helper.LoadStoreProducts());
+            Assert.Equal(StorePurchaseStatus.NotPurchased, helper.RequestPurchase(IntPtr.Zero, product));
+            Assert.False(Premium.IsPurchased());
+        }
+
+        [Fact]
+        public void CredentialsThatFailToDecryptAreCleared()
+        {
+            Settings.Default.ActivationCredentials = "not encrypted";
+            Settings.Default.MicrosoftStoreCredentials = "not encrypted";
+            Assert.False(Premium.IsActivated());
+            Assert.False(Premium.IsPurchased());
+            Assert.Equal(string.Empty, Settings.Default.ActivationCredentials);
+            Assert.Equal(string.Empty, Settings.Default.MicrosoftStoreCredentials);
         }
 
         [Fact]
