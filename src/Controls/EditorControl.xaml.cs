@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -100,26 +98,11 @@ namespace AlvoLio.Controls
         private void LoadDocument()
         {
             NoteEntity noteEntity = noteModel.NoteEntity;
-            FlowDocument document = null;
 
             loading = true;
             try
             {
-                if (!string.IsNullOrWhiteSpace(noteEntity.Styles))
-                {
-                    try
-                    {
-                        using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(noteEntity.Styles)))
-                        {
-                            document = XamlReader.Load(stream) as FlowDocument;
-                        }
-                    }
-                    catch (Exception e)
-                    {
-                        Logs.Print(e);
-                    }
-                }
-
+                FlowDocument document = MarkdownParser.ReadStyles(noteEntity);
                 if (document == null)
                 {
                     // Set first, so the headers grow from the font size the editor shows.

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using AlvoLio.Debug;
@@ -59,6 +60,29 @@ namespace AlvoLio.Markup
                 fontSize = document.FontSize;
                 document.Blocks.AddRange(ParseBlocks(text.Split('\n'), noteEntity));
             }
+        }
+
+        /// <summary>
+        /// The document saved in the note's Styles, or null when they are empty or unreadable.
+        /// </summary>
+        internal static FlowDocument ReadStyles(NoteEntity noteEntity)
+        {
+            if (!string.IsNullOrWhiteSpace(noteEntity.Styles))
+            {
+                try
+                {
+                    using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(noteEntity.Styles)))
+                    {
+                        return XamlReader.Load(stream) as FlowDocument;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Logs.Print(e);
+                }
+            }
+
+            return null;
         }
 
         /// <summary>

@@ -20,13 +20,11 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Printing;
-using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
-using System.Windows.Markup;
 
 namespace AlvoLio.Windows
 {
@@ -57,7 +55,10 @@ namespace AlvoLio.Windows
         public static readonly RoutedUICommand Themes = new RoutedUICommand();
 
         private readonly ObservableCollection<NoteViewModel> noteModelCollection = new ObservableCollection<NoteViewModel>();
-        private readonly QueryManager queryManager = new QueryManager();
+        /// <summary>
+        /// Lists in the order the View menu has stored.
+        /// </summary>
+        private QueryManager Query => new QueryManager { SortType = (SortType)Settings.Default.PreviewSortType, SortOrder = (SortOrder)Settings.Default.PreviewSortOrder };
         private PreviewType previewType = PreviewType.NONE;
         private FolderViewModel folderModel;
 
@@ -97,14 +98,12 @@ namespace AlvoLio.Windows
         {
             WindowHelper.ApplyStyle(this);
             DataContext = this;
-            queryManager.SortType = (SortType)Settings.Default.PreviewSortType;
-            queryManager.SortOrder = (SortOrder)Settings.Default.PreviewSortOrder;
 
-            Navigation.OpenToday += (sender, args) => Fill(PreviewType.TODAY, queryManager.ListToday());
-            Navigation.OpenAttachemts += (sender, args) => Fill(PreviewType.ATTACHMENTS, queryManager.ListWithAttachments());
-            Navigation.OpenTrash += (sender, args) => Fill(PreviewType.TRASH, queryManager.ListTrashed());
+            Navigation.OpenToday += (sender, args) => Fill(PreviewType.TODAY, Query.ListToday());
+            Navigation.OpenAttachemts += (sender, args) => Fill(PreviewType.ATTACHMENTS, Query.ListWithAttachments());
+            Navigation.OpenTrash += (sender, args) => Fill(PreviewType.TRASH, Query.ListTrashed());
             Navigation.EmptyTrash += (sender, args) => Refresh();
-            Navigation.OpenNotes += (sender, args) => Fill(PreviewType.NOTES, queryManager.List());
+            Navigation.OpenNotes += (sender, args) => Fill(PreviewType.NOTES, Query.List());
             Navigation.OpenSettings += (sender, args) => new SettingsWindow { Owner = this }.ShowDialog();
             Navigation.OpenFolder += OpenFolder;
             Navigation.CreateCategory += categoryModel => Navigation.Refresh();
@@ -153,7 +152,7 @@ namespace AlvoLio.Windows
         private void OpenFolder(FolderViewModel folderModel)
         {
             this.folderModel = folderModel;
-            Fill(PreviewType.FOLDER, queryManager.ListWithPinned(folderModel.FolderEntity));
+            Fill(PreviewType.FOLDER, Query.ListWithPinned(folderModel.FolderEntity));
         }
 
         private void Fill(PreviewType type, List<NoteEntity> list)
@@ -178,13 +177,13 @@ namespace AlvoLio.Windows
             switch (previewType)
             {
                 case PreviewType.TODAY:
-                    Fill(previewType, queryManager.ListToday());
+                    Fill(previewType, Query.ListToday());
                     break;
                 case PreviewType.ATTACHMENTS:
-                    Fill(previewType, queryManager.ListWithAttachments());
+                    Fill(previewType, Query.ListWithAttachments());
                     break;
                 case PreviewType.TRASH:
-                    Fill(previewType, queryManager.ListTrashed());
+                    Fill(previewType, Query.ListTrashed());
                     break;
                 case PreviewType.FOLDER when folderModel != null && FolderManager.GetInstance().Contains(folderModel.FolderEntity.Id):
                     OpenFolder(folderModel);
@@ -193,7 +192,7 @@ namespace AlvoLio.Windows
                     SearchNotes(keywords);
                     break;
                 default:
-                    Fill(PreviewType.NOTES, queryManager.List());
+                    Fill(PreviewType.NOTES, Query.List());
                     break;
             }
             Navigation.Refresh();
@@ -206,12 +205,12 @@ namespace AlvoLio.Windows
             {
                 if (previewType == PreviewType.SEARCH)
                 {
-                    Fill(PreviewType.NOTES, queryManager.List());
+                    Fill(PreviewType.NOTES, Query.List());
                 }
                 return;
             }
 
-            Fill(PreviewType.SEARCH, queryManager.Query(keywords));
+            Fill(PreviewType.SEARCH, Query.Query(keywords));
             foreach (NoteViewModel noteModel in noteModelCollection)
             {
                 noteModel.Keywords = keywords;
@@ -238,8 +237,6 @@ namespace AlvoLio.Windows
         {
             change();
             Settings.Default.Save();
-            queryManager.SortType = (SortType)Settings.Default.PreviewSortType;
-            queryManager.SortOrder = (SortOrder)Settings.Default.PreviewSortOrder;
             OnPropertyChanged(string.Empty);
             Refresh();
         }
@@ -348,21 +345,9 @@ namespace AlvoLio.Windows
         /// </summary>
         private static FlowDocument LoadDocument(NoteEntity noteEntity)
         {
-            if (!string.IsNullOrWhiteSpace(noteEntity.Styles))
-            {
-                try
-                {
-                    using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(noteEntity.Styles)))
-                    {
-                        if (XamlReader.Load(stream) is FlowDocument document)
-                            return document;
-                    }
-                }
-                catch (Exception e)
-                {
-                    Logs.Print(e);
-                }
-            }
+            FlowDocument document = MarkdownParser.ReadStyles(noteEntity);
+            if (document != null)
+                return document;
 
             FlowDocument flowDocument = new FlowDocument();
             new MarkdownParser().Transform(flowDocument, noteEntity);
