@@ -96,6 +96,8 @@ namespace AlvoLio
 
         protected override void OnExit(ExitEventArgs args)
         {
+            // Any end of the program keeps the settings, as the tray's Quit does.
+            LocalSettings.SaveToApplicationData();
         }
 
         protected override void OnLoadCompleted(System.Windows.Navigation.NavigationEventArgs args)
