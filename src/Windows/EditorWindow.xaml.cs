@@ -127,6 +127,7 @@ namespace AlvoLio.Windows
                 {
                     Debug.Logs.Print(exception);
                 }
+                Close();
             };
 
             EditorPanel.TrashNote += delegate (NoteViewModel noteModel)
@@ -139,6 +140,7 @@ namespace AlvoLio.Windows
                 {
                     Debug.Logs.Print(exception);
                 }
+                Close();
             };
 
             EditorPanel.DeleteNote += delegate (NoteViewModel noteModel)
@@ -151,6 +153,7 @@ namespace AlvoLio.Windows
                 {
                     Debug.Logs.Print(exception);
                 }
+                Close();
             };
 
             // Open note
