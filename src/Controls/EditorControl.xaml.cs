@@ -375,10 +375,18 @@ namespace AlvoLio.Controls
             MarkModified();
         }
 
-        private void ApplyEditingCommand(RoutedCommand command)
+        /// <summary>
+        /// Wraps the selection in a Span of the format, as MarkdownBuilder reads emphasis and code.
+        /// </summary>
+        private void WrapSelection(Action<Span> apply)
         {
-            command.Execute(null, RichTextBoxContent);
-            MarkModified();
+            TextSelection selection = RichTextBoxContent.Selection;
+
+            if (!selection.IsEmpty)
+            {
+                apply(new Span(selection.Start, selection.End));
+                MarkModified();
+            }
         }
 
         private static Hyperlink FindHyperlink(TextPointer position)
@@ -595,13 +603,7 @@ namespace AlvoLio.Controls
 
         private void MenuItemInlineCode_Click(object sender, RoutedEventArgs args)
         {
-            TextSelection selection = RichTextBoxContent.Selection;
-
-            if (!selection.IsEmpty)
-            {
-                parser.ApplyInlineCode(new Span(selection.Start, selection.End));
-                MarkModified();
-            }
+            WrapSelection(parser.ApplyInlineCode);
         }
 
         private void MenuItemCodeBlock_Click(object sender, RoutedEventArgs args)
@@ -611,27 +613,22 @@ namespace AlvoLio.Controls
 
         private void MenuItemBold_Click(object sender, RoutedEventArgs args)
         {
-            ApplyEditingCommand(EditingCommands.ToggleBold);
+            WrapSelection(span => span.FontWeight = FontWeights.Bold);
         }
 
         private void MenuItemItalic_Click(object sender, RoutedEventArgs args)
         {
-            ApplyEditingCommand(EditingCommands.ToggleItalic);
+            WrapSelection(span => span.FontStyle = FontStyles.Italic);
         }
 
         private void MenuItemUnderline_Click(object sender, RoutedEventArgs args)
         {
-            ApplyEditingCommand(EditingCommands.ToggleUnderline);
+            WrapSelection(span => span.TextDecorations = TextDecorations.Underline);
         }
 
         private void MenuItemStrikethrough_Click(object sender, RoutedEventArgs args)
         {
-            TextSelection selection = RichTextBoxContent.Selection;
-            bool struck = selection.GetPropertyValue(Inline.TextDecorationsProperty) is TextDecorationCollection decorations
-                && decorations.Any(decoration => decoration.Location == TextDecorationLocation.Strikethrough);
-
-            selection.ApplyPropertyValue(Inline.TextDecorationsProperty, struck ? new TextDecorationCollection() : TextDecorations.Strikethrough);
-            MarkModified();
+            WrapSelection(span => span.TextDecorations = TextDecorations.Strikethrough);
         }
 
         /// <summary>

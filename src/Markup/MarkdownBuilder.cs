@@ -326,8 +326,8 @@ public class MarkdownBuilder
 
                 // Bold and italic are exclusive here, so a span that is both is written as bold
                 // only. A span with no bold, italic, code or decoration writes its children
-                // unwrapped.
-                if (FontWeights.Bold.Equals(span.FontWeight))
+                // unwrapped. The weight is the span's own, not one it inherits from a header.
+                if (FontWeights.Bold.Equals(span.ReadLocalValue(TextElement.FontWeightProperty)))
                 {
                     spanTextStyle.Append("**");
                 }

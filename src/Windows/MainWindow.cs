@@ -350,7 +350,7 @@ namespace AlvoLio.Windows
                 return document;
 
             FlowDocument flowDocument = new FlowDocument();
-            new MarkdownParser().Transform(flowDocument, noteEntity);
+            new MarkdownParser { TagEnabled = true }.Transform(flowDocument, noteEntity);
             return flowDocument;
         }
 
