@@ -8,8 +8,8 @@ using System.IO;
 namespace AlvoLio.Database
 {
     /// <summary>
-    /// The SQLite database Database.db in the workspace; one connection, used by one thread at a
-    /// time.
+    /// The SQLite database Database.db in the workspace, one query at a time; each query opens its
+    /// own connection, unpooled, so no handle on the file outlives it.
     /// </summary>
     public class DatabaseHelper
     {
@@ -18,8 +18,6 @@ namespace AlvoLio.Database
         private static readonly Lazy<DatabaseHelper> Instance = new Lazy<DatabaseHelper>(() => new DatabaseHelper());
 
         private readonly object locker = new object();
-
-        private SqliteConnection connection;
 
         static DatabaseHelper()
         {
@@ -50,7 +48,8 @@ namespace AlvoLio.Database
         {
             lock (locker)
             {
-                using (var command = GetConnection().CreateCommand())
+                using (var connection = OpenConnection())
+                using (var command = connection.CreateCommand())
                 {
                     command.CommandText = sql;
                     command.ExecuteNonQuery();
@@ -66,7 +65,8 @@ namespace AlvoLio.Database
             var list = new List<NameValueCollection>();
             lock (locker)
             {
-                using (var command = GetConnection().CreateCommand())
+                using (var connection = OpenConnection())
+                using (var command = connection.CreateCommand())
                 {
                     command.CommandText = sql;
                     using (var reader = command.ExecuteReader())
@@ -87,14 +87,10 @@ namespace AlvoLio.Database
             return list;
         }
 
-        private SqliteConnection GetConnection()
+        private SqliteConnection OpenConnection()
         {
-            if (connection == null)
-            {
-                connection = new SqliteConnection("Data Source=" + Path.Combine(DirectoryHelper.GetWorkspace(), Name));
-                connection.Open();
-            }
-
+            var connection = new SqliteConnection("Data Source=" + Path.Combine(DirectoryHelper.GetWorkspace(), Name) + ";Pooling=False");
+            connection.Open();
             return connection;
         }
     }

@@ -2,6 +2,7 @@ using AlvoLio.Accessor;
 using AlvoLio.Entity;
 using AlvoLio.Manager;
 using System;
+using System.Diagnostics;
 using System.Linq;
 using Xunit;
 
@@ -56,6 +57,20 @@ namespace AlvoLio.Tests
 
             notes.Delete(other);
             Assert.False(Has(query.List(), other));
+        }
+
+        /// <summary>
+        /// Export workspace zips Database.db while the program runs, which Windows refuses while a
+        /// handle with write access is open on it.
+        /// </summary>
+        [Fact]
+        public void NoHandleOnTheDatabaseOutlivesAQuery()
+        {
+            Workspace.NewNote(Workspace.NewFolder("Handles"), "zipped while the program runs");
+            Assert.NotEmpty(query.List());
+
+            var ls = Process.Start(new ProcessStartInfo("ls", $"-l /proc/{Process.GetCurrentProcess().Id}/fd") { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.DoesNotContain(Database.DatabaseHelper.Name, ls.StandardOutput.ReadToEnd());
         }
 
         [Fact]
