@@ -324,7 +324,7 @@ namespace AlvoLio.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("https://203.0.113.10:8443/cocoa")]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:8443/cocoa")]
         public string LicenceServerUrl {
             get {
                 return ((string)(this["LicenceServerUrl"]));

@@ -1,7 +1,8 @@
 // Stand-in for the licence server that Network/Validator posts to (not reachable from here): a
 // small HTTP server on loopback that answers every activation and deactivation with a refusal in
-// the form Entity/ResponseEntity parses (a "status" other than 0, no "data"). Tests start it on a
-// free port and point the LicenceServerUrl setting at its Url.
+// the form Entity/ResponseEntity parses (a "status" other than 0, no "data"). A run starts it on
+// port 8443, where the LicenceServerUrl setting points by default (see the README); tests start it
+// on a free port and point the setting at its Url.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -30,14 +31,17 @@ namespace AlvoLio.Stubs
         public string Url { get; }
 
         /// <summary>
-        /// Starts a server on a free loopback port.
+        /// Starts a server on the given loopback port, or on a free one.
         /// </summary>
-        public static LicenceServer Start()
+        public static LicenceServer Start(int port = 0)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             return new LicenceServer(port);
         }
 
