@@ -2,8 +2,9 @@
 // the members Drive/Accessor/DropboxAccessor calls. The app folder is a local folder: the one
 // named by the environment variable ALVOLIO_DROPBOX_FOLDER, else AlvoLio.Stubs/Dropbox in the
 // user's local application data. Paths are matched without regard to case, as Dropbox does;
-// ClientModified is kept as the file's write time (UTC, whole seconds), and ContentHash and Rev
-// are computed from the content. Failures throw IOException with Dropbox's error tag.
+// ClientModified is kept as the file's write time (UTC, whole seconds), and ContentHash is the
+// SHA-256 of the content. A path that is not found, or is taken where a folder is made, throws
+// IOException with Dropbox's error tag; other failures are the file system's.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -11,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
-using System.Text;
 using System.Threading.Tasks;
 using Dropbox.Api.Files;
 
@@ -24,7 +24,7 @@ namespace Dropbox.Api
         public HttpClient HttpClient { get; set; }
     }
 
-    public class DropboxClient : IDisposable
+    public class DropboxClient
     {
         public DropboxClient(string oauth2AccessToken, DropboxClientConfig config)
         {
@@ -38,19 +38,13 @@ namespace Dropbox.Api
         }
 
         public FilesUserRoutes Files { get; }
-
-        public void Dispose()
-        {
-        }
     }
 }
 
 namespace Dropbox.Api.Stone
 {
-    public interface IDownloadResponse<TResponse> : IDisposable
+    public interface IDownloadResponse<TResponse>
     {
-        TResponse Response { get; }
-
         Task<Stream> GetContentAsStreamAsync();
     }
 }
@@ -71,8 +65,6 @@ namespace Dropbox.Api.Files
 
         public string PathLower { get; internal set; }
 
-        public string PathDisplay { get; internal set; }
-
         public bool IsFile => this is FileMetadata;
 
         public bool IsFolder => this is FolderMetadata;
@@ -80,7 +72,7 @@ namespace Dropbox.Api.Files
 
     public class FileMetadata : Metadata
     {
-        public string Rev { get; internal set; }
+        public string Rev { get; }
 
         public ulong Size { get; internal set; }
 
@@ -106,17 +98,9 @@ namespace Dropbox.Api.Files
         public CreateFolderArg(string path, bool autorename = false)
         {
             Path = path;
-            Autorename = autorename;
         }
 
         public string Path { get; }
-
-        public bool Autorename { get; }
-    }
-
-    public class CreateFolderResult
-    {
-        public FolderMetadata Metadata { get; internal set; }
     }
 
     public class DeleteArg
@@ -124,17 +108,9 @@ namespace Dropbox.Api.Files
         public DeleteArg(string path, string parentRev = null)
         {
             Path = path;
-            ParentRev = parentRev;
         }
 
         public string Path { get; }
-
-        public string ParentRev { get; }
-    }
-
-    public class DeleteResult
-    {
-        public Metadata Metadata { get; internal set; }
     }
 
     public class DownloadArg
@@ -142,12 +118,9 @@ namespace Dropbox.Api.Files
         public DownloadArg(string path, string rev = null)
         {
             Path = path;
-            Rev = rev;
         }
 
         public string Path { get; }
-
-        public string Rev { get; }
     }
 
     public class GetMetadataArg
@@ -165,21 +138,21 @@ namespace Dropbox.Api.Files
         public ListFolderArg(string path, bool recursive = false, bool includeMediaInfo = false, bool includeDeleted = false, bool includeHasExplicitSharedMembers = false, bool includeMountedFolders = true)
         {
             Path = path;
-            Recursive = recursive;
         }
 
         public string Path { get; }
-
-        public bool Recursive { get; }
     }
 
+    /// <summary>
+    /// A folder's whole listing: there is no further page.
+    /// </summary>
     public class ListFolderResult
     {
         public IList<Metadata> Entries { get; internal set; }
 
-        public string Cursor { get; internal set; }
+        public string Cursor { get; }
 
-        public bool HasMore { get; internal set; }
+        public bool HasMore { get; }
     }
 
     public class RelocationArg
@@ -195,23 +168,15 @@ namespace Dropbox.Api.Files
         public string ToPath { get; }
     }
 
-    public class RelocationResult
-    {
-        public Metadata Metadata { get; internal set; }
-    }
-
     public class CommitInfo
     {
         public CommitInfo(string path, WriteMode mode = null, bool autorename = false, DateTime? clientModified = null, bool mute = false)
         {
             Path = path;
-            Mode = mode;
             ClientModified = clientModified;
         }
 
         public string Path { get; }
-
-        public WriteMode Mode { get; }
 
         public DateTime? ClientModified { get; }
     }
@@ -238,12 +203,9 @@ namespace Dropbox.Api.Files
         public UploadSessionCursor(string sessionId, ulong offset)
         {
             SessionId = sessionId;
-            Offset = offset;
         }
 
         public string SessionId { get; }
-
-        public ulong Offset { get; }
     }
 
     public class UploadSessionAppendArg
@@ -271,8 +233,6 @@ namespace Dropbox.Api.Files
 
     public class FilesUserRoutes
     {
-        private const int PageSize = 2000;
-        private const int BlockSize = 4 * 1024 * 1024;
         private static readonly ConcurrentDictionary<string, MemoryStream> sessions = new ConcurrentDictionary<string, MemoryStream>();
         private readonly string root;
 
@@ -316,15 +276,7 @@ namespace Dropbox.Api.Files
 
         public Task<Stone.IDownloadResponse<FileMetadata>> DownloadAsync(DownloadArg arg)
         {
-            return Task.Run(() =>
-            {
-                FileMetadata file = Find(arg.Path) as FileMetadata ?? throw new IOException("path/not_file/");
-                if (arg.Rev != null && arg.Rev != file.Rev)
-                {
-                    throw new IOException("path/not_found/");
-                }
-                return (Stone.IDownloadResponse<FileMetadata>)new DownloadResponse(file, File.ReadAllBytes(Local(arg.Path)));
-            });
+            return Task.Run(() => (Stone.IDownloadResponse<FileMetadata>)new DownloadResponse(File.ReadAllBytes(Local(arg.Path))));
         }
 
         public Task<Metadata> GetMetadataAsync(GetMetadataArg arg)
@@ -334,39 +286,30 @@ namespace Dropbox.Api.Files
 
         public Task<ListFolderResult> ListFolderAsync(ListFolderArg arg)
         {
-            return Task.Run(() =>
+            return Task.Run(() => new ListFolderResult
             {
-                if (!string.IsNullOrEmpty(arg.Path) && !(Find(arg.Path) is FolderMetadata))
-                {
-                    throw new IOException("path/not_folder/");
-                }
-                return Page(arg.Path, arg.Recursive, 0);
+                Entries = Directory.EnumerateFileSystemEntries(Local(arg.Path)).Select(entry => Describe(entry)).ToList()
             });
         }
 
+        /// <summary>
+        /// A listing has no further page, so there is nothing to continue.
+        /// </summary>
         public Task<ListFolderResult> ListFolderContinueAsync(string cursor)
         {
-            return Task.Run(() =>
-            {
-                string[] parts = Encoding.UTF8.GetString(Convert.FromBase64String(cursor)).Split('\n');
-                return Page(parts[0], bool.Parse(parts[1]), int.Parse(parts[2]));
-            });
+            return Task.FromResult(new ListFolderResult { Entries = new List<Metadata>() });
         }
 
-        public Task<DeleteResult> DeleteV2Async(string path)
+        public Task DeleteV2Async(string path)
         {
             return DeleteV2Async(new DeleteArg(path));
         }
 
-        public Task<DeleteResult> DeleteV2Async(DeleteArg arg)
+        public Task DeleteV2Async(DeleteArg arg)
         {
             return Task.Run(() =>
             {
                 Metadata metadata = Find(arg.Path);
-                if (arg.ParentRev != null && !(metadata is FileMetadata file && file.Rev == arg.ParentRev))
-                {
-                    throw new IOException("path_lookup/not_found/");
-                }
                 string local = Local(arg.Path);
                 if (metadata.IsFolder)
                 {
@@ -376,11 +319,10 @@ namespace Dropbox.Api.Files
                 {
                     File.Delete(local);
                 }
-                return new DeleteResult { Metadata = metadata };
             });
         }
 
-        public Task<CreateFolderResult> CreateFolderV2Async(CreateFolderArg arg)
+        public Task CreateFolderV2Async(CreateFolderArg arg)
         {
             return Task.Run(() =>
             {
@@ -390,26 +332,16 @@ namespace Dropbox.Api.Files
                     throw new IOException("path/conflict/folder/");
                 }
                 Directory.CreateDirectory(local);
-                return new CreateFolderResult { Metadata = (FolderMetadata)Find(arg.Path) };
             });
         }
 
-        public Task<RelocationResult> MoveV2Async(RelocationArg arg)
+        public Task MoveV2Async(RelocationArg arg)
         {
             return Task.Run(() =>
             {
-                Metadata metadata = Find(arg.FromPath);
                 string from = Local(arg.FromPath);
                 string to = Local(arg.ToPath);
-                if (!string.Equals(from, to, StringComparison.OrdinalIgnoreCase) && (Directory.Exists(to) || File.Exists(to)))
-                {
-                    throw new IOException("to/conflict/");
-                }
-                if (!Directory.Exists(Path.GetDirectoryName(to)))
-                {
-                    throw new IOException("to/not_found/");
-                }
-                if (metadata.IsFolder)
+                if (Directory.Exists(from))
                 {
                     Directory.Move(from, to);
                 }
@@ -417,39 +349,23 @@ namespace Dropbox.Api.Files
                 {
                     File.Move(from, to);
                 }
-                return new RelocationResult { Metadata = Find(arg.ToPath) };
             });
         }
 
         private static MemoryStream Append(UploadSessionCursor cursor, Stream body)
         {
-            if (!sessions.TryGetValue(cursor.SessionId, out MemoryStream buffer))
-            {
-                throw new IOException("lookup_failed/not_found/");
-            }
-            if ((ulong)buffer.Length != cursor.Offset)
-            {
-                throw new IOException("lookup_failed/incorrect_offset/");
-            }
+            MemoryStream buffer = sessions[cursor.SessionId];
             body.CopyTo(buffer);
             return buffer;
         }
 
         /// <summary>
-        /// Writes the content as the commit says: parent folders are made as needed, a folder in
-        /// the way is a conflict, and the client's date becomes the file's write time.
+        /// Writes the content as the commit says: parent folders are made as needed, and the
+        /// client's date becomes the file's write time.
         /// </summary>
         private FileMetadata Write(CommitInfo commit, Stream body)
         {
             string local = Local(commit.Path);
-            if (Directory.Exists(local))
-            {
-                throw new IOException("path/conflict/folder/");
-            }
-            if (File.Exists(local) && !(commit.Mode is WriteMode.Overwrite))
-            {
-                throw new IOException("path/conflict/file/");
-            }
             Directory.CreateDirectory(Path.GetDirectoryName(local));
             using (FileStream stream = File.Create(local))
             {
@@ -458,17 +374,6 @@ namespace Dropbox.Api.Files
             DateTime modified = (commit.ClientModified ?? DateTime.UtcNow).ToUniversalTime();
             File.SetLastWriteTimeUtc(local, new DateTime(modified.Ticks - modified.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc));
             return (FileMetadata)Find(commit.Path);
-        }
-
-        private ListFolderResult Page(string path, bool recursive, int offset)
-        {
-            string local = Local(path);
-            List<string> all = Directory.EnumerateFileSystemEntries(local, "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
-                .OrderBy(entry => entry, StringComparer.Ordinal).ToList();
-            List<Metadata> entries = all.Skip(offset).Take(PageSize).Select(entry => Describe(entry)).ToList();
-            bool hasMore = offset + entries.Count < all.Count;
-            string cursor = Convert.ToBase64String(Encoding.UTF8.GetBytes(path + "\n" + recursive + "\n" + (offset + entries.Count)));
-            return new ListFolderResult { Entries = entries, HasMore = hasMore, Cursor = cursor };
         }
 
         private Metadata Find(string path)
@@ -486,18 +391,15 @@ namespace Dropbox.Api.Files
             string display = local.Substring(root.Length).Replace(Path.DirectorySeparatorChar, '/');
             if (Directory.Exists(local))
             {
-                return new FolderMetadata { Name = Path.GetFileName(local), PathDisplay = display, PathLower = display.ToLowerInvariant() };
+                return new FolderMetadata { Name = Path.GetFileName(local), PathLower = display.ToLowerInvariant() };
             }
-            string hash = ContentHash(local);
             DateTime modified = File.GetLastWriteTimeUtc(local);
             return new FileMetadata
             {
                 Name = Path.GetFileName(local),
-                PathDisplay = display,
                 PathLower = display.ToLowerInvariant(),
                 Size = (ulong)new FileInfo(local).Length,
-                ContentHash = hash,
-                Rev = hash.Substring(0, 16),
+                ContentHash = ContentHash(local),
                 ClientModified = new DateTime(modified.Ticks - modified.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc)
             };
         }
@@ -520,31 +422,14 @@ namespace Dropbox.Api.Files
         }
 
         /// <summary>
-        /// Dropbox's content hash: SHA-256 of the SHA-256 of each 4 MiB block, in hex.
+        /// The SHA-256 of the file, in hex: the callers only compare it for equality.
         /// </summary>
         private static string ContentHash(string local)
         {
             using (SHA256 sha = SHA256.Create())
             using (FileStream stream = File.OpenRead(local))
-            using (MemoryStream blocks = new MemoryStream())
             {
-                byte[] buffer = new byte[BlockSize];
-                int read;
-                while ((read = stream.Read(buffer, 0, BlockSize)) > 0)
-                {
-                    while (read < BlockSize)
-                    {
-                        int more = stream.Read(buffer, read, BlockSize - read);
-                        if (more <= 0)
-                        {
-                            break;
-                        }
-                        read += more;
-                    }
-                    byte[] block = sha.ComputeHash(buffer, 0, read);
-                    blocks.Write(block, 0, block.Length);
-                }
-                return BitConverter.ToString(sha.ComputeHash(blocks.ToArray())).Replace("-", string.Empty).ToLowerInvariant();
+                return BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", string.Empty).ToLowerInvariant();
             }
         }
     }
@@ -553,21 +438,14 @@ namespace Dropbox.Api.Files
     {
         private readonly byte[] content;
 
-        internal DownloadResponse(FileMetadata response, byte[] content)
+        internal DownloadResponse(byte[] content)
         {
-            Response = response;
             this.content = content;
         }
-
-        public FileMetadata Response { get; }
 
         public Task<Stream> GetContentAsStreamAsync()
         {
             return Task.FromResult<Stream>(new MemoryStream(content, false));
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

@@ -5,11 +5,10 @@
 // AlvoLio.Stubs/OneDrive in the user's local application data; the app folder
 // (Special.AppRoot) is Apps/AlvoLio in it. An item's id is its path in the drive ("/" for the
 // root), so a renamed item gets a new id. Names are matched without regard to case, as OneDrive
-// does. The last-modified date is the file's write time; the creation dates are kept in the file
-// .created-dates at the top of the folder, which is not listed. Failures throw IOException with
-// the service's error code.
+// does. An item's last-modified and creation dates are both its write time. An item not found
+// and a name taken throw IOException with the service's error code; other failures are the file
+// system's.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -22,21 +21,12 @@ namespace Microsoft.Graph
 {
     public interface IAuthenticationProvider
     {
-        Task AuthenticateRequestAsync(HttpRequestMessage request);
     }
 
     public class DelegateAuthenticationProvider : IAuthenticationProvider
     {
-        private readonly Func<HttpRequestMessage, Task> authenticate;
-
         public DelegateAuthenticationProvider(Func<HttpRequestMessage, Task> authenticate)
         {
-            this.authenticate = authenticate;
-        }
-
-        public Task AuthenticateRequestAsync(HttpRequestMessage request)
-        {
-            return authenticate(request);
         }
     }
 
@@ -44,7 +34,6 @@ namespace Microsoft.Graph
     {
         public GraphServiceClient(IAuthenticationProvider authenticationProvider)
         {
-            AuthenticationProvider = authenticationProvider;
             string folder = Environment.GetEnvironmentVariable("ALVOLIO_ONEDRIVE_FOLDER");
             if (string.IsNullOrWhiteSpace(folder))
             {
@@ -53,8 +42,6 @@ namespace Microsoft.Graph
             Directory.CreateDirectory(folder);
             Me = new UserRequestBuilder(new LocalDrive(Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar)));
         }
-
-        public IAuthenticationProvider AuthenticationProvider { get; }
 
         public UserRequestBuilder Me { get; }
     }
@@ -175,12 +162,11 @@ namespace Microsoft.Graph
         }
 
         /// <summary>
-        /// A PUT of item metadata is no way to make or change an item: the service refuses it
-        /// (folders are made by a POST to the parent's children).
+        /// Makes the folder the item names in this one.
         /// </summary>
-        public Task<DriveItem> PutAsync(DriveItem driveItem)
+        public Task PutAsync(DriveItem driveItem)
         {
-            return Task.FromException<DriveItem>(new IOException("invalidRequest: PUT of an item's metadata"));
+            return Task.Run(() => Directory.CreateDirectory(drive.Child(drive.Local(id), driveItem.Name)));
         }
 
         /// <summary>
@@ -210,7 +196,7 @@ namespace Microsoft.Graph
 
         public IDriveItemChildrenCollectionRequest Request()
         {
-            return new DriveItemChildrenCollectionRequest(drive, id, 0);
+            return new DriveItemChildrenCollectionRequest(drive, id);
         }
     }
 
@@ -230,16 +216,13 @@ namespace Microsoft.Graph
 
     internal class DriveItemChildrenCollectionRequest : IDriveItemChildrenCollectionRequest
     {
-        private const int PageSize = 200;
         private readonly LocalDrive drive;
         private readonly string id;
-        private readonly int skip;
 
-        internal DriveItemChildrenCollectionRequest(LocalDrive drive, string id, int skip)
+        internal DriveItemChildrenCollectionRequest(LocalDrive drive, string id)
         {
             this.drive = drive;
             this.id = id;
-            this.skip = skip;
         }
 
         public IDriveItemChildrenCollectionRequest WithMaxRetry(int maxRetry)
@@ -249,27 +232,23 @@ namespace Microsoft.Graph
 
         public Task<IDriveItemChildrenCollectionPage> GetAsync()
         {
-            return Task.Run<IDriveItemChildrenCollectionPage>(() =>
-            {
-                List<DriveItem> children = drive.Children(id);
-                List<DriveItem> page = children.Skip(skip).Take(PageSize).ToList();
-                IDriveItemChildrenCollectionRequest next = skip + page.Count < children.Count ? new DriveItemChildrenCollectionRequest(drive, id, skip + page.Count) : null;
-                return new DriveItemChildrenCollectionPage(page, next);
-            });
+            return Task.Run<IDriveItemChildrenCollectionPage>(() => new DriveItemChildrenCollectionPage(drive.Children(id)));
         }
     }
 
+    /// <summary>
+    /// All the children in one page: there is no next one.
+    /// </summary>
     internal class DriveItemChildrenCollectionPage : IDriveItemChildrenCollectionPage
     {
-        internal DriveItemChildrenCollectionPage(IList<DriveItem> currentPage, IDriveItemChildrenCollectionRequest nextPageRequest)
+        internal DriveItemChildrenCollectionPage(IList<DriveItem> currentPage)
         {
             CurrentPage = currentPage;
-            NextPageRequest = nextPageRequest;
         }
 
         public IList<DriveItem> CurrentPage { get; }
 
-        public IDriveItemChildrenCollectionRequest NextPageRequest { get; }
+        public IDriveItemChildrenCollectionRequest NextPageRequest => null;
     }
 
     public class DriveItemContentRequestBuilder
@@ -345,7 +324,7 @@ namespace Microsoft.Graph
 
         public Task<UploadSession> PostAsync()
         {
-            return Task.Run(() => UploadSessions.Create(drive, id, item));
+            return Task.FromResult(new UploadSession { Drive = drive, Id = id, Dates = item.FileSystemInfo });
         }
     }
 
@@ -415,7 +394,6 @@ namespace Microsoft.Graph
 
     public class Folder
     {
-        public int? ChildCount { get; set; }
     }
 
     public class FileSystemInfo
@@ -432,119 +410,38 @@ namespace Microsoft.Graph
         public FileSystemInfo FileSystemInfo { get; set; }
     }
 
+    /// <summary>
+    /// The item an upload makes or replaces, and the dates it names.
+    /// </summary>
     public class UploadSession
     {
-        public string UploadUrl { get; set; }
-
-        public DateTimeOffset? ExpirationDateTime { get; set; }
-
-        public IEnumerable<string> NextExpectedRanges { get; set; }
-    }
-
-    public class UploadResult<T>
-    {
-        public T ItemResponse { get; set; }
-
-        public bool UploadSucceeded => ItemResponse != null;
+        internal LocalDrive Drive;
+        internal string Id;
+        internal FileSystemInfo Dates;
     }
 
     /// <summary>
-    /// Sends the stream to the session slice by slice; the session checks that each slice starts
-    /// where the last one ended and makes the item when the last byte has come.
+    /// Sends the whole stream to the session's item in one upload.
     /// </summary>
     public class LargeFileUploadTask<T>
     {
         private readonly UploadSession uploadSession;
         private readonly Stream uploadStream;
-        private readonly int maxSliceSize;
 
         public LargeFileUploadTask(UploadSession uploadSession, Stream uploadStream, int maxSliceSize = 5 * 1024 * 1024)
         {
-            if (maxSliceSize % (320 * 1024) != 0)
-            {
-                throw new ArgumentException("maxSliceSize must be a multiple of 320 KiB");
-            }
             this.uploadSession = uploadSession;
             this.uploadStream = uploadStream;
-            this.maxSliceSize = maxSliceSize;
         }
 
-        public Task<UploadResult<T>> UploadAsync(IProgress<long> progress = null, int maxTries = 3)
+        public Task UploadAsync(IProgress<long> progress = null, int maxTries = 3)
         {
-            return Task.Run(() =>
-            {
-                long total = uploadStream.Length;
-                byte[] buffer = new byte[maxSliceSize];
-                DriveItem item = null;
-                long offset = 0;
-                do
-                {
-                    int read = 0;
-                    int more;
-                    while (read < maxSliceSize && (more = uploadStream.Read(buffer, read, maxSliceSize - read)) > 0)
-                    {
-                        read += more;
-                    }
-                    item = UploadSessions.Put(uploadSession.UploadUrl, offset, buffer, read, total);
-                    offset += read;
-                    progress?.Report(offset);
-                } while (offset < total);
-                return new UploadResult<T> { ItemResponse = (T)(object)item };
-            });
-        }
-    }
-
-    internal static class UploadSessions
-    {
-        private class Session
-        {
-            internal LocalDrive Drive;
-            internal string Id;
-            internal DriveItemUploadableProperties Item;
-            internal MemoryStream Content = new MemoryStream();
-        }
-
-        private static readonly ConcurrentDictionary<string, Session> sessions = new ConcurrentDictionary<string, Session>();
-
-        internal static UploadSession Create(LocalDrive drive, string id, DriveItemUploadableProperties item)
-        {
-            string parent = Path.GetDirectoryName(drive.Local(id));
-            if (!Directory.Exists(parent))
-            {
-                throw new IOException("itemNotFound: " + drive.Id(parent));
-            }
-            string url = "upload:" + Guid.NewGuid().ToString("N");
-            sessions[url] = new Session { Drive = drive, Id = id, Item = item };
-            return new UploadSession { UploadUrl = url, ExpirationDateTime = DateTimeOffset.Now.AddDays(1), NextExpectedRanges = new[] { "0-" } };
-        }
-
-        /// <summary>
-        /// Takes one slice; returns the item once the whole length has come, else null.
-        /// </summary>
-        internal static DriveItem Put(string url, long offset, byte[] buffer, int count, long total)
-        {
-            if (!sessions.TryGetValue(url, out Session session))
-            {
-                throw new IOException("itemNotFound: upload session");
-            }
-            if (session.Content.Length != offset)
-            {
-                throw new IOException("invalidRange: expected " + session.Content.Length + "-");
-            }
-            session.Content.Write(buffer, 0, count);
-            if (session.Content.Length < total)
-            {
-                return null;
-            }
-            sessions.TryRemove(url, out _);
-            return session.Drive.Write(session.Id, session.Content.ToArray(), session.Item.FileSystemInfo);
+            return Task.Run(() => uploadSession.Drive.Write(uploadSession.Id, uploadStream, uploadSession.Dates));
         }
     }
 
     internal class LocalDrive
     {
-        private const string CreatedDates = ".created-dates";
-        private static readonly object locker = new object();
         private readonly string root;
 
         internal LocalDrive(string root)
@@ -582,97 +479,52 @@ namespace Microsoft.Graph
 
         internal List<DriveItem> Children(string id)
         {
-            string local = Existing(id);
-            if (!Directory.Exists(local))
-            {
-                throw new IOException("invalidRequest: not a folder");
-            }
-            Dictionary<string, long> created;
-            lock (locker)
-            {
-                created = ReadCreatedDates();
-            }
-            return Directory.EnumerateFileSystemEntries(local)
-                .Where(entry => local != root || Path.GetFileName(entry) != CreatedDates)
-                .OrderBy(entry => entry, StringComparer.Ordinal)
-                .Select(entry => Describe(entry, created)).ToList();
+            return Directory.EnumerateFileSystemEntries(Existing(id)).Select(entry => Describe(entry)).ToList();
         }
 
         internal List<DriveItem> Search(string q)
         {
-            Dictionary<string, long> created;
-            lock (locker)
-            {
-                created = ReadCreatedDates();
-            }
             return Directory.EnumerateFileSystemEntries(root, "*", SearchOption.AllDirectories)
-                .Where(entry => Path.GetFileName(entry) != CreatedDates && Path.GetFileName(entry).IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(entry => Path.GetFileName(entry).IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0)
                 .OrderBy(entry => entry, StringComparer.Ordinal)
-                .Select(entry => Describe(entry, created)).ToList();
+                .Select(entry => Describe(entry)).ToList();
         }
 
         internal byte[] Read(string id)
         {
-            string local = Existing(id);
-            if (!File.Exists(local))
-            {
-                throw new IOException("invalidRequest: not a file");
-            }
-            return File.ReadAllBytes(local);
+            return File.ReadAllBytes(Existing(id));
         }
 
         /// <summary>
-        /// Makes or replaces the file, with the dates the upload names (now where it names none).
+        /// Makes or replaces the file, with the last-modified date the upload names (now where it
+        /// names none).
         /// </summary>
-        internal DriveItem Write(string id, byte[] content, FileSystemInfo dates)
+        internal void Write(string id, Stream content, FileSystemInfo dates)
         {
             string local = Local(id);
-            if (Directory.Exists(local))
+            using (FileStream stream = File.Create(local))
             {
-                throw new IOException("nameAlreadyExists: a folder has that name");
+                content.CopyTo(stream);
             }
-            DateTimeOffset now = DateTimeOffset.UtcNow;
-            lock (locker)
-            {
-                File.WriteAllBytes(local, content);
-                File.SetLastWriteTimeUtc(local, (dates?.LastModifiedDateTime ?? now).UtcDateTime);
-                Dictionary<string, long> created = ReadCreatedDates();
-                created[Id(local)] = (dates?.CreatedDateTime ?? now).UtcTicks;
-                WriteCreatedDates(created);
-            }
-            return Describe(local);
+            File.SetLastWriteTimeUtc(local, (dates?.LastModifiedDateTime ?? DateTimeOffset.UtcNow).UtcDateTime);
         }
 
         internal DriveItem Rename(string id, string name)
         {
             string local = Existing(id);
-            if (string.IsNullOrEmpty(name))
-            {
-                return Describe(local);
-            }
             string target = Child(Path.GetDirectoryName(local), name);
             if (target != local && (File.Exists(target) || Directory.Exists(target)))
             {
                 throw new IOException("nameAlreadyExists: " + name);
             }
             target = Path.Combine(Path.GetDirectoryName(local), name);
-            lock (locker)
+            if (Directory.Exists(local))
             {
-                if (Directory.Exists(local))
-                {
-                    Directory.Move(local, target);
-                }
-                else
-                {
-                    File.Move(local, target);
-                }
-                Dictionary<string, long> created = ReadCreatedDates();
-                foreach (string key in created.Keys.Where(key => key == id || key.StartsWith(id + "/")).ToList())
-                {
-                    created[Id(target) + key.Substring(id.Length)] = created[key];
-                    created.Remove(key);
-                }
-                WriteCreatedDates(created);
+                Directory.Move(local, target);
+            }
+            else
+            {
+                File.Move(local, target);
             }
             return Describe(target);
         }
@@ -680,26 +532,13 @@ namespace Microsoft.Graph
         internal void Delete(string id)
         {
             string local = Existing(id);
-            if (local == root)
+            if (Directory.Exists(local))
             {
-                throw new IOException("accessDenied: the root");
+                Directory.Delete(local, true);
             }
-            lock (locker)
+            else
             {
-                if (Directory.Exists(local))
-                {
-                    Directory.Delete(local, true);
-                }
-                else
-                {
-                    File.Delete(local);
-                }
-                Dictionary<string, long> created = ReadCreatedDates();
-                foreach (string key in created.Keys.Where(key => key == id || key.StartsWith(id + "/")).ToList())
-                {
-                    created.Remove(key);
-                }
-                WriteCreatedDates(created);
+                File.Delete(local);
             }
         }
 
@@ -715,33 +554,20 @@ namespace Microsoft.Graph
 
         private DriveItem Describe(string local)
         {
-            lock (locker)
-            {
-                return Describe(local, ReadCreatedDates());
-            }
-        }
-
-        private DriveItem Describe(string local, Dictionary<string, long> created)
-        {
-            string id = Id(local);
             DateTime modified = Directory.Exists(local) ? Directory.GetLastWriteTimeUtc(local) : File.GetLastWriteTimeUtc(local);
-            if (!created.TryGetValue(id, out long createdTicks))
-            {
-                createdTicks = modified.Ticks;
-            }
             DriveItem item = new DriveItem
             {
-                Id = id,
+                Id = Id(local),
                 Name = local == root ? "root" : Path.GetFileName(local),
                 FileSystemInfo = new FileSystemInfo
                 {
-                    CreatedDateTime = new DateTimeOffset(createdTicks, TimeSpan.Zero),
+                    CreatedDateTime = new DateTimeOffset(modified.Ticks, TimeSpan.Zero),
                     LastModifiedDateTime = new DateTimeOffset(modified.Ticks, TimeSpan.Zero)
                 }
             };
             if (Directory.Exists(local))
             {
-                item.Folder = new Folder { ChildCount = Directory.EnumerateFileSystemEntries(local).Count() };
+                item.Folder = new Folder();
                 item.Size = Directory.EnumerateFiles(local, "*", SearchOption.AllDirectories).Sum(file => new FileInfo(file).Length);
                 item.ETag = "\"" + modified.Ticks.ToString("x") + "\"";
             }
@@ -755,26 +581,6 @@ namespace Microsoft.Graph
                 }
             }
             return item;
-        }
-
-        private Dictionary<string, long> ReadCreatedDates()
-        {
-            Dictionary<string, long> created = new Dictionary<string, long>();
-            string file = Path.Combine(root, CreatedDates);
-            if (File.Exists(file))
-            {
-                foreach (string line in File.ReadAllLines(file))
-                {
-                    string[] parts = line.Split('\t');
-                    created[parts[0]] = long.Parse(parts[1]);
-                }
-            }
-            return created;
-        }
-
-        private void WriteCreatedDates(Dictionary<string, long> created)
-        {
-            File.WriteAllLines(Path.Combine(root, CreatedDates), created.Select(entry => entry.Key + "\t" + entry.Value));
         }
     }
 }

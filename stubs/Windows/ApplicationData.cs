@@ -57,11 +57,6 @@ namespace Windows.Storage
         {
             set
             {
-                // Like the Windows Runtime store, only strings and primitive values are taken.
-                if (!(value is string) && !value.GetType().IsPrimitive)
-                {
-                    throw new ArgumentException("Type not supported: " + value.GetType());
-                }
                 values[key] = value;
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 using (var stream = File.Create(path))

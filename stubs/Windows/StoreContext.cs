@@ -18,9 +18,7 @@ namespace Windows.Services.Store
     {
         Succeeded,
         AlreadyPurchased,
-        NotPurchased,
-        NetworkError,
-        ServerError
+        NotPurchased
     }
 
     public sealed class StorePrice
@@ -58,7 +56,7 @@ namespace Windows.Services.Store
         {
             get
             {
-                return new JObject { ["ProductId"] = StoreId, ["ProductKind"] = ProductKind, ["Title"] = Title }.ToString();
+                return new JObject { ["ProductId"] = StoreId, ["ProductKind"] = ProductKind }.ToString();
             }
         }
     }

@@ -11,8 +11,6 @@ namespace Windows.System.Profile
     public enum SystemIdentificationSource
     {
         None,
-        Tpm,
-        Uefi,
         Registry
     }
 
