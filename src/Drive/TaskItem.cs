@@ -29,7 +29,8 @@ namespace AlvoLio.Drive
         /// The later modification wins: a newer local note is uploaded, or, when deleted, its
         /// remote pack is renamed with the DELETED extension for Clean to remove; a newer remote
         /// pack whose entity tag the note did not record comes down. A note only on one side is
-        /// copied to the other. The entity tags of the packs moved are recorded at the end.
+        /// copied to the other. The entity tags of the packs moved are recorded at the end. The
+        /// dates are compared in whole seconds, as Dropbox keeps them.
         /// </summary>
         public override void Run(CancellationToken token)
         {
@@ -65,7 +66,8 @@ namespace AlvoLio.Drive
                     continue;
                 }
                 dictionary.Remove(name);
-                if (noteEntity.ModificationDate > item.ModificationDate)
+                long local = noteEntity.ModificationDate / 1000, remote = item.ModificationDate / 1000;
+                if (local > remote)
                 {
                     if (noteEntity.Deleted)
                     {
@@ -77,7 +79,7 @@ namespace AlvoLio.Drive
                         names.Add(name);
                     }
                 }
-                else if (noteEntity.ModificationDate < item.ModificationDate && !string.Equals(noteEntity.EntityTag, item.EntityTag))
+                else if (local < remote && !string.Equals(noteEntity.EntityTag, item.EntityTag))
                 {
                     Download(item);
                     names.Add(name);

@@ -106,6 +106,32 @@ namespace AlvoLio.Tests
             Scenario(Constants.Dropbox, () => new DropboxAccessor(), DropboxAuthenticator.IsValid, DropboxAuthenticator.Clear, folder);
         }
 
+        /// <summary>
+        /// A second sync with nothing changed uploads nothing: the packs keep their revision.
+        /// </summary>
+        [Fact]
+        public void DropboxSyncUnchanged()
+        {
+            Folder("ALVOLIO_DROPBOX_FOLDER");
+            DropboxAuthenticator.SaveCredentials(JsonConvert.DeserializeObject<Token>(Json), Json);
+            AddNote("unchanged");
+            DropboxAccessor accessor = new DropboxAccessor();
+            Func<string> revisions = () => string.Join(",", accessor.ListSynchronizedFolder().ConvertAll(i => i.Name + ((Dropbox.Api.Files.FileMetadata)i.Resource).Rev));
+            try
+            {
+                Synchronize();
+                accessor.Initialize();
+                string first = revisions();
+                Thread.Sleep(2000); // a pack made again would differ in its zip entries' times
+                Synchronize();
+                Assert.Equal(first, revisions());
+            }
+            finally
+            {
+                DropboxAuthenticator.Clear();
+            }
+        }
+
         [Fact]
         public void OneDriveSync()
         {

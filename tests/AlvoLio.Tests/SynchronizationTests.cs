@@ -175,6 +175,7 @@ namespace AlvoLio.Tests
             Synchronize();
             Assert.True(File.Exists(RemotePath(noteEntity)));
 
+            Thread.Sleep(1000); // the server dates the pack at its upload, in whole seconds
             NoteManager.GetInstance().Trash(noteEntity);
             NoteManager.GetInstance().Delete(noteEntity);
             Synchronize();
