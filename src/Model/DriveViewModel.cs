@@ -23,7 +23,7 @@ namespace AlvoLio.Model
             set
             {
                 driveEntity = value;
-                OnPropertyChanged(nameof(driveEntity));
+                OnPropertyChanged(nameof(DriveEntity));
             }
         }
 
@@ -47,7 +47,7 @@ namespace AlvoLio.Model
 
             DriveManager.GetInstance().Update(driveEntity);
 
-            OnPropertyChanged(nameof(driveEntity));
+            OnPropertyChanged(nameof(DriveEntity));
         }
 
         /// <summary>

@@ -128,8 +128,8 @@ namespace AlvoLio.Service
         }
 
         /// <summary>
-        /// Runs the tasks in turn on a pool thread. When no task of the list is left failed, the
-        /// time of completion is saved as the last synchronization.
+        /// Runs the tasks in turn on a pool thread. When a task ran and no task of the list is left
+        /// failed, the time of completion is saved as the last synchronization.
         /// </summary>
         private void Run(List<SynchronizationTask> list)
         {
@@ -155,7 +155,7 @@ namespace AlvoLio.Service
                     }
                     SynchronizationTaskItemEnd?.Invoke(task);
                 }
-                if (!taskList.Exists(task => task.State == SynchronizationTask.STATE_FAILED))
+                if (list.Count > 0 && !taskList.Exists(task => task.State == SynchronizationTask.STATE_FAILED))
                 {
                     Settings.Default.LastSynchronized = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                     Settings.Default.Save();

@@ -10,6 +10,7 @@ using AlvoLio.Markup;
 using AlvoLio.Migration;
 using AlvoLio.Model;
 using AlvoLio.Properties;
+using AlvoLio.Service;
 using AlvoLio.Storage;
 using AlvoLio.Tray;
 using Microsoft.Win32;
@@ -145,6 +146,9 @@ namespace AlvoLio.Windows
                 Refresh();
                 OpenNote(noteModel);
             });
+            // As in NavigationControl, never removed; completion comes from the service's thread.
+            SynchronizationService.GetService().SynchronizationCompleted += d =>
+                Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(Refresh));
 
             OpenFolder(FolderViewModel.Obtain(FolderManager.GetInstance().GetWithDefaultFolder(Settings.Default.LastOpenedFolderId)));
         }
