@@ -2,9 +2,10 @@
 // the members Drive/Accessor/DropboxAccessor calls. The app folder is a local folder: the one
 // named by the environment variable ALVOLIO_DROPBOX_FOLDER, else AlvoLio.Stubs/Dropbox in the
 // user's local application data. Paths are matched without regard to case, as Dropbox does;
-// ClientModified is kept as the file's write time (UTC, whole seconds), and ContentHash is the
-// SHA-256 of the content. A path that is not found, or is taken where a folder is made, throws
-// IOException with Dropbox's error tag; other failures are the file system's.
+// ClientModified is kept as the file's write time (UTC, whole seconds), ContentHash is the
+// SHA-256 of the content and Rev is drawn from it. A path that is not found, or is taken where a
+// folder is made, throws IOException with Dropbox's error tag; other failures are the file
+// system's.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -72,7 +73,7 @@ namespace Dropbox.Api.Files
 
     public class FileMetadata : Metadata
     {
-        public string Rev { get; }
+        public string Rev { get; internal set; }
 
         public ulong Size { get; internal set; }
 
@@ -393,13 +394,15 @@ namespace Dropbox.Api.Files
             {
                 return new FolderMetadata { Name = Path.GetFileName(local), PathLower = display.ToLowerInvariant() };
             }
+            string hash = ContentHash(local);
             DateTime modified = File.GetLastWriteTimeUtc(local);
             return new FileMetadata
             {
                 Name = Path.GetFileName(local),
                 PathLower = display.ToLowerInvariant(),
                 Size = (ulong)new FileInfo(local).Length,
-                ContentHash = ContentHash(local),
+                ContentHash = hash,
+                Rev = hash.Substring(0, 16),
                 ClientModified = new DateTime(modified.Ticks - modified.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc)
             };
         }
