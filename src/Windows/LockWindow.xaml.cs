@@ -3,6 +3,7 @@ using AlvoLio.Helper;
 using AlvoLio.Properties;
 using AlvoLio.Tray;
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
@@ -33,7 +34,12 @@ namespace AlvoLio.Windows
 
                     try
                     {
-                        hashPassword = Convert.ToBase64String(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password)));
+                        // A 16-byte value is an unsalted MD5 hash, as earlier versions stored it;
+                        // any other is a salt and key from SetPasswordLockWindow.Hash.
+                        byte[] stored = Convert.FromBase64String(Settings.Default.Password);
+                        hashPassword = stored.Length == 16
+                            ? Convert.ToBase64String(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password)))
+                            : SetPasswordLockWindow.Hash(password, stored.Take(16).ToArray());
 
                     }
                     catch (Exception e)

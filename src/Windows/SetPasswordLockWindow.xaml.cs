@@ -2,8 +2,8 @@ using AlvoLio.Debug;
 using AlvoLio.Localization;
 using AlvoLio.Properties;
 using System;
+using System.Linq;
 using System.Security.Cryptography;
-using System.Text;
 using System.Windows;
 
 namespace AlvoLio.Windows
@@ -43,12 +43,17 @@ namespace AlvoLio.Windows
 
                 try
                 {
-                    hashPassword = Convert.ToBase64String(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(password)));
+                    byte[] salt = new byte[16];
+                    using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+                        random.GetBytes(salt);
+                    hashPassword = Hash(password, salt);
 
                 }
                 catch (Exception e)
                 {
+                    // The window stays open and the stored password is left as it was.
                     Logs.Print(e);
+                    return;
                 }
 
                 Settings.Default.Password = hashPassword ?? password;
@@ -59,6 +64,16 @@ namespace AlvoLio.Windows
 
             }
 
+        }
+
+        /// <summary>
+        /// A salted PBKDF2 hash of the password, kept as the 16-byte salt followed by the derived
+        /// key, in Base64; LockWindow reads the salt back from the stored value.
+        /// </summary>
+        internal static string Hash(string password, byte[] salt)
+        {
+            using Rfc2898DeriveBytes deriveBytes = new Rfc2898DeriveBytes(password, salt, 10000, HashAlgorithmName.SHA256);
+            return Convert.ToBase64String(salt.Concat(deriveBytes.GetBytes(32)).ToArray());
         }
 
         private void ButtonCancel_Click(object sender, RoutedEventArgs args)
