@@ -18,7 +18,7 @@ namespace AlvoLio.Helper
 {
     public class XpsDocumentHelper
     {
-        private static readonly PageMediaSize A4PaperSize = new(816, 1248);
+        private static readonly PageMediaSize A4PaperSize = new(210 / 25.4 * 96, 297 / 25.4 * 96);
 
         public static void Preview(Visual visual)
         {
@@ -41,7 +41,8 @@ namespace AlvoLio.Helper
             {
                 Content = viewer
             };
-            window.Show();
+            // Modal, so that the package the viewer reads stays open until the window is closed.
+            window.ShowDialog();
             document.Close();
             PackageStore.RemovePackage(uri);
         }
