@@ -209,10 +209,14 @@ namespace AlvoLio.Tray
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 LocalSettings.SaveToApplicationData();
+                try
+                {
+                    notifyIcon.Dispose();
+                }
+                catch { }
                 Application.Current.Shutdown();
-                // Starts the new process by process name only, so it relies on that name being
-                // resolvable as an executable.
-                _ = System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
+                // Starts the new process by the full path of this one's executable.
+                _ = System.Diagnostics.Process.Start(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
             }));
         }
         /// <summary>
