@@ -195,7 +195,8 @@ namespace AlvoLio.Windows
 
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
-                var ticket = LocalPrintServer.GetDefaultPrintQueue().GetPrintCapabilities();
+                using var queue = LocalPrintServer.GetDefaultPrintQueue();
+                var ticket = queue.GetPrintCapabilities();
                 foreach (PageMediaSize size in ticket.PageMediaSizeCapability)
                 {
                     if (size.PageMediaSizeName.HasValue)
@@ -240,12 +241,10 @@ namespace AlvoLio.Windows
         {
             if (Premium.IsActivated() || Premium.IsPurchased())
             {
-                PrintDialog printDialog = new PrintDialog
-                {
-                    PageRangeSelection = PageRangeSelection.AllPages,
-                    SelectedPagesEnabled = true,
-                    UserPageRangeEnabled = true
-                };
+                // The field's dialog, whose ticket holds the paper size chosen in ComboBoxPaper.
+                printDialog.PageRangeSelection = PageRangeSelection.AllPages;
+                printDialog.SelectedPagesEnabled = true;
+                printDialog.UserPageRangeEnabled = true;
                 // scroll to top before calling print dialog
                 if (RichTextBoxContent.Parent is ScrollViewer scrollViewer)
                 {
