@@ -239,8 +239,8 @@ namespace AlvoLio.Windows
 
         /// <summary>
         /// An empty document is not saved and the window stays open. Otherwise the whole document's
-        /// XAML goes to Styles and its plain text to Text. Any failure is only logged, and the
-        /// window closes either way.
+        /// XAML goes to Styles and its plain text to Text. A failure is logged and the window stays
+        /// open with the typed note; it closes once the note is saved.
         /// </summary>
         private void ButtonSave_Click(object sender, RoutedEventArgs args)
         {
@@ -262,14 +262,13 @@ namespace AlvoLio.Windows
 
                     // Runs only after Add succeeds; if Add throws, no export is made.
                     TextBundleWrapper.Generate(noteEntity);
+
+                    Close();
                 }
                 catch (Exception e)
                 {
-                    // Ignore.
                     Logs.Print(e);
                 }
-
-                Close();
             }
         }
 
