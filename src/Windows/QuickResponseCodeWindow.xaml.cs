@@ -34,7 +34,7 @@ namespace AlvoLio.Windows
         {
             get
             {
-                var bitmap = QRHelper.Generate(text, 1024, 1024);
+                using var bitmap = QRHelper.Generate(text, 1024, 1024);
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
 
