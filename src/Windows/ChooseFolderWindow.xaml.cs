@@ -260,12 +260,12 @@ namespace AlvoLio.Windows
 
         /// <summary>
         /// Expand is done by simulating a click on the category header button, which toggles the
-        /// state. It expands only if the category is currently collapsed.
+        /// state, so it clicks only if the category is currently collapsed.
         /// </summary>
         private void MenuItemExpandCategory_Click(object sender, RoutedEventArgs args)
         {
             ListView listView = ContextMenuService.GetPlacementTarget(LogicalTreeHelper.GetParent(sender as MenuItem)) as ListView;
-            if (listView.SelectedIndex >= 0)
+            if (listView.SelectedIndex >= 0 && !(listView.SelectedItem as CategoryViewModel).CategoryEntity.Expanded)
             {
                 ListViewItem selectedViewItem = listView.ItemContainerGenerator.ContainerFromIndex(ListViewCategory.SelectedIndex) as ListViewItem;
                 Button buttonCategory = selectedViewItem.ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>(selectedViewItem)) as Button;
@@ -274,14 +274,14 @@ namespace AlvoLio.Windows
         }
 
         /// <summary>
-        /// Uses the same toggle as expand, so on an already collapsed category it expands it
-        /// instead.
+        /// Uses the same toggle as expand, so it clicks only if the category is currently
+        /// expanded.
         /// </summary>
         private void MenuItemCollapseCategory_Click(object sender, RoutedEventArgs args)
         {
             ListView listView = ContextMenuService.GetPlacementTarget(LogicalTreeHelper.GetParent(sender as MenuItem)) as ListView;
             int selectedIndex = listView.SelectedIndex;
-            if (selectedIndex >= 0)
+            if (selectedIndex >= 0 && (listView.SelectedItem as CategoryViewModel).CategoryEntity.Expanded)
             {
                 ListViewItem selectedViewItem = listView.ItemContainerGenerator.ContainerFromIndex(selectedIndex) as ListViewItem;
                 Button buttonCategory = selectedViewItem.ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>(selectedViewItem)) as Button;

@@ -12,7 +12,7 @@ namespace AlvoLio.Windows
 {
     public partial class EditLinkWindow : Window
     {
-        private const string ValidUrlPattern = "(http|https|ftp)://[\\w-]+(\\.[\\w-]+)+([\\w.,@?^=%&:/~+#-]*[\\w@?^=%&/~+#-])?";
+        private const string ValidUrlPattern = "^(http|https|ftp)://[\\w-]+(\\.[\\w-]+)+([\\w.,@?^=%&:/~+#-]*[\\w@?^=%&/~+#-])?$";
 
         public event LinkEventHandler EditLink;
         private string title;

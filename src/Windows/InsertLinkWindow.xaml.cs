@@ -59,7 +59,7 @@ namespace AlvoLio.Windows
             if (!string.IsNullOrWhiteSpace(title) && !string.IsNullOrWhiteSpace(url))
             {
 
-                bool match = Regex.IsMatch(url, @"(http|https|ftp)://[\w-]+(\.[\w-]+)+([\w.,@?^=%&:/~+#-]*[\w@?^=%&/~+#-])?", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+                bool match = Regex.IsMatch(url, @"^(http|https|ftp)://[\w-]+(\.[\w-]+)+([\w.,@?^=%&:/~+#-]*[\w@?^=%&/~+#-])?$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 
                 if (match)
                 {

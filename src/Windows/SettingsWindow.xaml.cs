@@ -133,7 +133,7 @@ namespace AlvoLio.Windows
             {
                 Message = $"{Languages.NeedRestartNow}"
             };
-            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
+            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
             bool? nullable = confirmWindow.ShowDialog();
             if (!nullable.HasValue || !nullable.Value)
                 return;
