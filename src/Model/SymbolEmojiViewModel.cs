@@ -22,7 +22,7 @@ namespace AlvoLio.Model
             set
             {
                 content = value;
-                OnPropertyChanged(nameof(content));
+                OnPropertyChanged(nameof(Content));
             }
         }
 

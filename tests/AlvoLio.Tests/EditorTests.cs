@@ -3,6 +3,7 @@ using AlvoLio.Entity;
 using AlvoLio.Export;
 using AlvoLio.Manager;
 using AlvoLio.Markup;
+using AlvoLio.Model;
 using Xunit;
 
 namespace AlvoLio.Tests
@@ -32,6 +33,16 @@ namespace AlvoLio.Tests
             Assert.True(EmojiTable.TryGet("+1", out string emoji));
             Assert.Equal("\U0001F44D", emoji);
             Assert.False(EmojiTable.TryGet("no_such_keyword", out _));
+        }
+
+        [Fact]
+        public void EmojiContentChangeNamesTheProperty()
+        {
+            SymbolEmojiViewModel model = SymbolEmojiViewModel.Obtain("a");
+            string changed = null;
+            model.PropertyChanged += (sender, args) => changed = args.PropertyName;
+            model.Content = "b";
+            Assert.Equal(nameof(SymbolEmojiViewModel.Content), changed);
         }
 
         [Fact]
