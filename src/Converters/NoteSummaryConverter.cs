@@ -44,9 +44,9 @@ namespace AlvoLio.Converters
 
             if (values is object[])
             {
-                // values[0] must be a NoteEntity. Any other value makes the cast null and throws
-                // here.
-                string originalText = (values[0] as NoteEntity).Text;
+                // values[0] should be a NoteEntity. Any other value, such as an unset value while
+                // the binding initializes, reads as an empty note.
+                string originalText = (values[0] as NoteEntity)?.Text;
                 if (string.IsNullOrWhiteSpace(originalText))
                 {
                     inlines.Add(new Run(Languages.EmptyNote));
@@ -77,9 +77,10 @@ namespace AlvoLio.Converters
                         // The "..." prefix comes before the slice and is not counted in length.
                         // Example: startIndex 50 with 2000 characters gives "..." plus characters
                         // 50 to 1049.
-                        string text = (startIndex == 0 ? string.Empty : "...") + originalText.Substring(startIndex, originalText.Length > startIndex + length ? length : originalText.Length - startIndex);
+                        string text = FormatLines((startIndex == 0 ? string.Empty : "...") + originalText.Substring(startIndex, originalText.Length > startIndex + length ? length : originalText.Length - startIndex));
                         // Matches are searched in the preview text itself, so only hits inside the
-                        // slice are bolded.
+                        // slice are bolded. The slice is formatted whole, so the spaces around a
+                        // match stay.
                         MatchCollection matches = Regex.Matches(text, Regex.Escape(keyword), RegexOptions.IgnoreCase);
                         int index = 0;
                         foreach (Match match in matches)
@@ -87,9 +88,9 @@ namespace AlvoLio.Converters
                             // Each match is processed in order, and the plain text between the
                             // previous match and this one is kept as its own run.
                             string before = text.Substring(index, match.Index - index);
-                            inlines.Add(new Run { Text = FormatLines(before) });
+                            inlines.Add(new Run { Text = before });
 
-                            inlines.Add(new Run { Text = FormatLines(match.Value), FontWeight = FontWeights.Bold });
+                            inlines.Add(new Run { Text = match.Value, FontWeight = FontWeights.Bold });
                             index = match.Index + match.Length;
                         }
 
@@ -98,7 +99,7 @@ namespace AlvoLio.Converters
                         if (index < text.Length)
                         {
                             string text1 = text.Substring(index, text.Length - index);
-                            inlines.Add(new Run { Text = FormatLines(text1) });
+                            inlines.Add(new Run { Text = text1 });
                         }
                     }
                 }
