@@ -326,12 +326,13 @@ public class MarkdownBuilder
 
                 // Bold and italic are exclusive here, so a span that is both is written as bold
                 // only. A span with no bold, italic, code or decoration writes its children
-                // unwrapped. The weight is the span's own, not one it inherits from a header.
+                // unwrapped. The weight and style are the span's own, not ones it inherits from a
+                // header or an enclosing bold or italic span.
                 if (FontWeights.Bold.Equals(span.ReadLocalValue(TextElement.FontWeightProperty)))
                 {
                     spanTextStyle.Append("**");
                 }
-                else if (FontStyles.Italic.Equals(span.FontStyle))
+                else if (FontStyles.Italic.Equals(span.ReadLocalValue(TextElement.FontStyleProperty)))
                 {
                     spanTextStyle.Append("*");
                 }
