@@ -74,7 +74,8 @@ namespace AlvoLio.Behaviors
                             var open = innerPart.IndexOf("{");
                             var close = innerPart.IndexOf("}");
 
-                            var uriPart = innerPart.Substring(open + 1, close - 1);
+                            // "{address}text"; content without braces is both address and text.
+                            var uriPart = close < 0 ? innerPart : innerPart.Substring(open + 1, close - open - 1);
 
                             var textPart = innerPart.Substring(close + 1);
                             var hyperlink = new Hyperlink
