@@ -86,14 +86,17 @@ namespace AlvoLio.Controls
         public void Reload()
         {
             // The list is rebuilt off the UI thread: Clear and each Add happen on a pool thread
-            // and reach the view through the synchronization set up in the constructor.
+            // under lockObject, so the view and another Reload see the list whole.
             Task.Run(new System.Action(() =>
             {
-                categoryModelCollection.Clear();
-                foreach (CategoryEntity categoryEntity in CategoryManager.GetInstance().List())
+                lock (lockObject)
                 {
-                    CategoryViewModel categoryViewModel = CategoryViewModel.Obtain(categoryEntity);
-                    categoryModelCollection.Add(categoryViewModel);
+                    categoryModelCollection.Clear();
+                    foreach (CategoryEntity categoryEntity in CategoryManager.GetInstance().List())
+                    {
+                        CategoryViewModel categoryViewModel = CategoryViewModel.Obtain(categoryEntity);
+                        categoryModelCollection.Add(categoryViewModel);
+                    }
                 }
             })).ContinueWith(task =>
             {
@@ -194,7 +197,10 @@ namespace AlvoLio.Controls
         public void AddCategory(CategoryViewModel categoryModel)
         {
             // New categories go to the top, the same place ButtonCreateCategory_Click puts them.
-            categoryModelCollection.Insert(0, categoryModel);
+            lock (lockObject)
+            {
+                categoryModelCollection.Insert(0, categoryModel);
+            }
         }
 
         /// <summary>
@@ -305,7 +311,10 @@ namespace AlvoLio.Controls
             // together to keep order consistent.
             window.CreateCategory += categoryModel =>
             {
-                categoryModelCollection.Insert(0, categoryModel);
+                lock (lockObject)
+                {
+                    categoryModelCollection.Insert(0, categoryModel);
+                }
                 try
                 {
                     CreateCategory?.Invoke(categoryModel);
@@ -601,9 +610,9 @@ namespace AlvoLio.Controls
             int selectedFolderIndex = folder.SelectedIndex;
             if (selectedFolderIndex >= 0)
             {
-                // This local hides the field, so opening from the context menu does not update
-                // selectedFolderModel or clear the previous IsSelected.
-                FolderViewModel selectedFolderModel = folder.Items[selectedFolderIndex] as FolderViewModel;
+                // As a click on the folder does, this sets selectedFolderModel; the radio group
+                // clears the previous IsSelected.
+                selectedFolderModel = folder.Items[selectedFolderIndex] as FolderViewModel;
                 selectedFolderModel.IsSelected = true;
                 try
                 {
