@@ -60,9 +60,12 @@ namespace AlvoLio.Model
         public void NotifyPropertyChanged()
         {
             OnPropertyChanged(string.Empty);
-            foreach (FolderViewModel model in folderModelCollection)
+            lock (lockObject)
             {
-                model.NotifyPropertyChanged();
+                foreach (FolderViewModel model in folderModelCollection)
+                {
+                    model.NotifyPropertyChanged();
+                }
             }
         }
 
@@ -75,7 +78,10 @@ namespace AlvoLio.Model
             {
                 foreach (FolderEntity entity in FolderManager.GetInstance().List(categoryEntity))
                 {
-                    folderModelCollection.Add(FolderViewModel.Obtain(entity));
+                    lock (lockObject)
+                    {
+                        folderModelCollection.Add(FolderViewModel.Obtain(entity));
+                    }
                 }
             });
 
@@ -86,12 +92,18 @@ namespace AlvoLio.Model
         public void AddFolder(FolderViewModel folderModel)
         {
             // New folders go to the top of the list rather than their sorted position.
-            folderModelCollection.Insert(0, folderModel);
+            lock (lockObject)
+            {
+                folderModelCollection.Insert(0, folderModel);
+            }
         }
 
         public void DeleteFolder(FolderViewModel folderModel)
         {
-            folderModelCollection.Remove(folderModel);
+            lock (lockObject)
+            {
+                folderModelCollection.Remove(folderModel);
+            }
         }
 
         public void EditCategory(string name, Int32? color)
