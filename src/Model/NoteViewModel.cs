@@ -61,26 +61,28 @@ namespace AlvoLio.Model
 
         public void LoadAttachments()
         {
-            // The clear runs on the calling thread before the worker starts, so a reload never
-            // appends to stale paths.
-            attachmentCollection.Clear();
-
             Task task = Task.Run(() =>
             {
-                string attach = noteEntity.Attachments;
-                if (!string.IsNullOrWhiteSpace(attach))
+                // The clear and the reading run under the lock the bindings take, so a reload
+                // never appends to stale paths, nor to those of another reload.
+                lock (lockObject)
                 {
-                    // Stored attachment names are one string joined by the separator; an empty or
-                    // whitespace value adds nothing.
-                    string[] names = attach.Split(char.Parse(Constants.Separator));
-                    foreach (string name in names)
+                    attachmentCollection.Clear();
+                    string attach = noteEntity.Attachments;
+                    if (!string.IsNullOrWhiteSpace(attach))
                     {
-                        string path = AttachmentHelper.GetAttachment(noteEntity, name);
-                        // Names whose file no longer exists on disk are skipped, so the collection
-                        // can be shorter than the stored list.
-                        if (File.Exists(path))
+                        // Stored attachment names are one string joined by the separator; an empty or
+                        // whitespace value adds nothing.
+                        string[] names = attach.Split(char.Parse(Constants.Separator));
+                        foreach (string name in names)
                         {
-                            attachmentCollection.Add(path);
+                            string path = AttachmentHelper.GetAttachment(noteEntity, name);
+                            // Names whose file no longer exists on disk are skipped, so the collection
+                            // can be shorter than the stored list.
+                            if (File.Exists(path))
+                            {
+                                attachmentCollection.Add(path);
+                            }
                         }
                     }
                 }
@@ -91,8 +93,11 @@ namespace AlvoLio.Model
 
         public void AddAttachment(string path)
         {
-            attachmentCollection.Add(path);
-            AttachmentHelper.AppendAttachment(noteEntity, path);
+            lock (lockObject)
+            {
+                attachmentCollection.Add(path);
+                AttachmentHelper.AppendAttachment(noteEntity, path);
+            }
         }
 
         /// <summary>
@@ -104,11 +109,14 @@ namespace AlvoLio.Model
             AttachmentHelper.DeleteUnusedAttachments(noteEntity, list);
             noteEntity.Attachments = string.Empty;
 
-            attachmentCollection.Clear();
-            foreach (string path in list)
+            lock (lockObject)
             {
-                attachmentCollection.Add(path);
-                AttachmentHelper.AppendAttachment(noteEntity, path);
+                attachmentCollection.Clear();
+                foreach (string path in list)
+                {
+                    attachmentCollection.Add(path);
+                    AttachmentHelper.AppendAttachment(noteEntity, path);
+                }
             }
         }
 
