@@ -18,7 +18,8 @@ namespace AlvoLio.Markup
         private static void LoadEmojis()
         {
             var manifestFilename = Assembly.GetExecutingAssembly().GetName().Name + ".Assets.Emojis.md";
-            keywords = new ConcurrentDictionary<string, string>();
+            // The table is filled before it is published, so another thread never reads it half full.
+            var table = new ConcurrentDictionary<string, string>();
 
             try
             {
@@ -30,7 +31,7 @@ namespace AlvoLio.Markup
                     while ((line = reader.ReadLine()) != null)
                     {
                         string[] columns = line.Split('\t');
-                        keywords[columns[1]] = columns[0];
+                        table[columns[1]] = columns[0];
                     }
                 }
             }
@@ -38,6 +39,7 @@ namespace AlvoLio.Markup
             {
                 Logs.Print(e);
             }
+            keywords = table;
         }
 
         public static bool TryGet(string keyword, out string emoji)
