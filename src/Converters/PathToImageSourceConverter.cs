@@ -35,7 +35,8 @@ namespace AlvoLio.Converters
                             // Decoding at 768 pixels wide keeps memory low. The height scales to
                             // keep the aspect ratio, because DecodePixelHeight is not set.
                             source.DecodePixelWidth = 768;
-                            source.CreateOptions = BitmapCreateOptions.DelayCreation;
+                            // Decoded in EndInit, so a corrupt file reaches the catch below.
+                            source.CreateOptions = BitmapCreateOptions.None;
                             // OnLoad reads the whole file during load and then releases it, so the
                             // attachment is not held open by the image.
                             source.CacheOption = BitmapCacheOption.OnLoad;
