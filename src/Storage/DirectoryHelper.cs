@@ -127,14 +127,11 @@ namespace AlvoLio.Storage
                     try
                     {
                         MoveWorkspace(path, workspace);
+                        try { IO.File.Delete(databasePath); } catch { }
                     }
                     catch (Exception e)
                     {
                         Logs.Print(e);
-                    }
-                    finally
-                    {
-                        try { IO.File.Delete(databasePath); } catch { }
                     }
                 }
             }
@@ -218,7 +215,7 @@ namespace AlvoLio.Storage
                     {
                         Logs.Print(e);
                     }
-                    Helper.IO.Copy(item, target);
+                    IO.File.Copy(item, target, true);
                 }
             }
         }
@@ -243,7 +240,7 @@ namespace AlvoLio.Storage
             var accessControl = IO.Directory.GetAccessControl(folder);
             var accessRules = accessControl.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount)).OfType<FileSystemAccessRule>().ToList();
             var originCheck = accessRules.Where(rule => rule.IdentityReference.Value == currentUserIdentity).ToList();
-            return originCheck.Any(access => access.AccessControlType == AccessControlType.Deny);
+            return originCheck.Any(access => access.AccessControlType == AccessControlType.Allow) && originCheck.All(access => access.AccessControlType != AccessControlType.Deny);
         }
 
         /// <summary>
