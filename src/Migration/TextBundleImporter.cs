@@ -171,15 +171,16 @@ namespace AlvoLio.Migration
         // re-generate uuid
         public void ImportTextBundle(string bundle)
         {
-            if (destinationFolderEntity == null)
+            var folderEntity = destinationFolderEntity;
+            if (folderEntity == null)
             {
                 FolderManager folderMager = FolderManager.GetInstance();
-                destinationFolderEntity = folderMager.GetDefaultFolder();
+                folderEntity = folderMager.GetDefaultFolder();
             }
 
             var noteEntity = new NoteEntity(SerializableEntity.GenerateId())
             {
-                FolderId = destinationFolderEntity.Id,
+                FolderId = folderEntity.Id,
                 EditedDevice = DeviceHelper.GetMachineName()
             };
             
