@@ -65,7 +65,10 @@ namespace AlvoLio.Compress
                 }
                 else
                 {
-                    ZipFile.ExtractToDirectory(source, destination, Encoding.UTF8);
+                    using (var archive = ZipFile.Open(destination, ZipArchiveMode.Create, Encoding.UTF8))
+                    {
+                        archive.CreateEntryFromFile(source, Path.GetFileName(source), CompressionLevel.Optimal);
+                    }
                 }
             }
             catch (Exception e)

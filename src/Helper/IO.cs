@@ -64,7 +64,7 @@ namespace AlvoLio.Helper
 
         public static string Save(Stream stream, string destination)
         {
-            using (var fileStream = new FileStream(destination, FileMode.OpenOrCreate, FileAccess.Write))
+            using (var fileStream = new FileStream(destination, FileMode.Create, FileAccess.Write))
             {
                 try
                 {

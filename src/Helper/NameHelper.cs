@@ -46,8 +46,8 @@ namespace AlvoLio.Helper
 
         public static string GuessNameFromUrl(string url, string extension)
         {
-            return !string.IsNullOrWhiteSpace(url) && url.Contains(".")
-                ? Path.GetFileName(new Uri(url).AbsolutePath)
+            return !string.IsNullOrWhiteSpace(url) && url.Contains(".") && Uri.TryCreate(url, UriKind.Absolute, out var uri) && !string.IsNullOrWhiteSpace(Path.GetFileName(uri.AbsolutePath))
+                ? Path.GetFileName(uri.AbsolutePath)
                 : GenerateRandomFileName(extension);
         }
         

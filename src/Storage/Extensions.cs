@@ -64,7 +64,7 @@ namespace AlvoLio.Storage
 
                     bool isImage = images.Any(image =>
                     {
-                        return !image.Except(bytesIterated).Any();
+                        return bytesIterated.Take(image.Count).SequenceEqual(image);
                     });
 
                     if (isImage)

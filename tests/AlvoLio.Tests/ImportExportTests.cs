@@ -95,6 +95,48 @@ namespace AlvoLio.Tests
         }
 
         [Fact]
+        public void ZipOfSingleFileHoldsThatFile()
+        {
+            var file = Input("note.md");
+            File.WriteAllText(file, "zipped alone");
+
+            var zip = new ShapeZip().Zip(file, Input("single.zip"));
+
+            Assert.Equal(new[] { "note.md" }, Entries(zip));
+        }
+
+        [Fact]
+        public void SavedStreamReplacesLongerFile()
+        {
+            var file = Input("Style.css");
+            File.WriteAllText(file, "body { color: black; margin: 0; }");
+
+            Helper.IO.Save((Stream)new MemoryStream(Encoding.UTF8.GetBytes("p { }")), file);
+
+            Assert.Equal("p { }", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void OnlyFilesStartingWithAnImageSignatureAreImages()
+        {
+            var text = Input("text.txt");
+            File.WriteAllText(text, "My Book of notes");
+            var picture = Input("pic.png");
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0 });
+
+            Assert.False(Extensions.IsImage(text));
+            Assert.True(Extensions.IsImage(picture));
+        }
+
+        [Fact]
+        public void NameGuessedFromUrlFallsBackToRandomName()
+        {
+            Assert.Equal("c.png", Helper.NameHelper.GuessNameFromUrl("http://example.invalid/b/c.png", ".png"));
+            Assert.EndsWith(".png", Helper.NameHelper.GuessNameFromUrl("http://example.invalid/b.c/", ".png"));
+            Assert.EndsWith(".png", Helper.NameHelper.GuessNameFromUrl("picture.png", ".png"));
+        }
+
+        [Fact]
         public void ImportFileTakesPicturesBesideIt()
         {
             var folder = Workspace.NewFolder("Imported");
