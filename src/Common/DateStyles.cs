@@ -12,7 +12,7 @@ namespace AlvoLio.Common
         /// Text in single quotes is literal, so T and Z are written as is. The pattern itself
         /// performs no time-zone conversion.
         /// </summary>
-        public static readonly string PATTERN_YYYY_MM_DD_T_HH_MM_SS_SSS_Z = "yyyy-MM-dd'T'HH:mm:ss.SSS'Z'";
+        public static readonly string PATTERN_YYYY_MM_DD_T_HH_MM_SS_SSS_Z = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
         public static readonly string PATTERN_YYYY_MM_DD = "yyyy/MM/dd";
         public static readonly string PATTERN_DDDD_HH_MM = "dddd ‧ HH:mm";
         public static readonly string PATTERN_YYYY_MM_DD_HH_MM_D = "yyyy/MM/dd HH:mm ‧ dddd";

@@ -150,6 +150,16 @@ namespace AlvoLio.Tests
         }
 
         [Fact]
+        public void IsoPatternWritesAndReadsMilliseconds()
+        {
+            var pattern = Common.DateStyles.PATTERN_YYYY_MM_DD_T_HH_MM_SS_SSS_Z;
+            var time = new DateTime(2024, 1, 2, 3, 4, 5, 6);
+
+            Assert.Equal("2024-01-02T03:04:05.006Z", time.ToString(pattern, System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(time, DateTime.ParseExact("2024-01-02T03:04:05.006Z", pattern, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
         public void ResetStoresTheDefaultCategoryAndFolder()
         {
             Assert.Contains(new CategoryAccessor().List(), c => c.Id == SerializableEntity.DEFAULT_CATEGORY_ID && !c.Deletable);
