@@ -92,7 +92,10 @@ namespace AlvoLio.Export
                         encoding = Encoding.Default;
                     }
                 }
-                return File.ReadAllText(path, encoding);
+                using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), encoding))
+                {
+                    return reader.ReadToEnd();
+                }
             }
             catch (Exception ex)
             {

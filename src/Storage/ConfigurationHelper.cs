@@ -21,7 +21,7 @@ namespace AlvoLio.Storage
         {
             // Per-assembly user store, separate from the per-domain store that PreferencesHelper
             // uses.
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly();
             string datum;
             if (store.FileExists("config.json"))
             {
@@ -37,7 +37,7 @@ namespace AlvoLio.Storage
 
         public static void Set()
         {
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly();
             // FileMode.Create replaces any existing file, so only the latest timestamp line is
             // kept.
             IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream("config.json", FileMode.Create, store);

@@ -202,7 +202,7 @@ namespace AlvoLio.Storage
         {
 
             // Per-domain user store, the same one Restore reads.
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
 
             if (store.FileExists(Preferences))
             {
@@ -242,7 +242,7 @@ namespace AlvoLio.Storage
         public static void Restore()
         {
 
-            IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
+            using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForDomain();
 
             if (store.FileExists(Preferences))
             {
