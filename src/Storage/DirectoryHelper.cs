@@ -127,11 +127,19 @@ namespace AlvoLio.Storage
                     try
                     {
                         MoveWorkspace(path, workspace);
-                        try { IO.File.Delete(databasePath); } catch { }
                     }
                     catch (Exception e)
                     {
                         Logs.Print(e);
+                    }
+                    finally
+                    {
+                        // The old database goes only once the workspace holds a whole copy of it.
+                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, "Database.db"));
+                        if (copied.Exists && copied.Length == new IO.FileInfo(databasePath).Length)
+                        {
+                            try { IO.File.Delete(databasePath); } catch { }
+                        }
                     }
                 }
             }
@@ -215,7 +223,7 @@ namespace AlvoLio.Storage
                     {
                         Logs.Print(e);
                     }
-                    IO.File.Copy(item, target, true);
+                    Helper.IO.Copy(item, target);
                 }
             }
         }
@@ -240,7 +248,7 @@ namespace AlvoLio.Storage
             var accessControl = IO.Directory.GetAccessControl(folder);
             var accessRules = accessControl.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount)).OfType<FileSystemAccessRule>().ToList();
             var originCheck = accessRules.Where(rule => rule.IdentityReference.Value == currentUserIdentity).ToList();
-            return originCheck.Any(access => access.AccessControlType == AccessControlType.Allow) && originCheck.All(access => access.AccessControlType != AccessControlType.Deny);
+            return !originCheck.Any(access => access.AccessControlType == AccessControlType.Deny);
         }
 
         /// <summary>
