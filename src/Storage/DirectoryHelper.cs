@@ -134,7 +134,12 @@ namespace AlvoLio.Storage
                     }
                     finally
                     {
-                        try { IO.File.Delete(databasePath); } catch { }
+                        // The old database goes only once the workspace holds a whole copy of it.
+                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, "Database.db"));
+                        if (copied.Exists && copied.Length == new IO.FileInfo(databasePath).Length)
+                        {
+                            try { IO.File.Delete(databasePath); } catch { }
+                        }
                     }
                 }
             }
@@ -243,7 +248,7 @@ namespace AlvoLio.Storage
             var accessControl = IO.Directory.GetAccessControl(folder);
             var accessRules = accessControl.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount)).OfType<FileSystemAccessRule>().ToList();
             var originCheck = accessRules.Where(rule => rule.IdentityReference.Value == currentUserIdentity).ToList();
-            return originCheck.Any(access => access.AccessControlType == AccessControlType.Deny);
+            return !originCheck.Any(access => access.AccessControlType == AccessControlType.Deny);
         }
 
         /// <summary>
