@@ -2,13 +2,7 @@ using System;
 using System.Reflection;
 using System.Reflection.Emit;
 
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    internal sealed class ModuleInitializerAttribute : Attribute
-    {
-    }
-}
+[assembly: Xunit.TestFramework("AlvoLio.Tests.PresentationCoreResolver", "AlvoLio.Tests")]
 
 namespace AlvoLio.Tests
 {
@@ -16,11 +10,12 @@ namespace AlvoLio.Tests
     /// The program is a WPF application, whose assembly names its content files with an attribute
     /// of PresentationCore. Mono has no WPF, and reading any of the assembly's attributes (as the
     /// ResourceManager of the English resources does) loads that one type, which is made here.
+    /// Mono reads the program's attributes when it first compiles its code, and keeps a failed
+    /// load, so this is set up as the tests' framework, before any test class runs.
     /// </summary>
-    internal static class PresentationCoreResolver
+    public class PresentationCoreResolver : Xunit.Sdk.XunitTestFramework
     {
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Register()
+        public PresentationCoreResolver(Xunit.Abstractions.IMessageSink messageSink) : base(messageSink)
         {
             AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
             {
