@@ -24,10 +24,13 @@ namespace AlvoLio.Drive
 
             return uri.Scheme + "://" + uri.Authority + resource.Uri;
         }
+        /// <summary>
+        /// Escapes spaces and other characters a URL may not hold, as UTF-8, and keeps the escapes
+        /// already there, so an href from PROPFIND comes back as it is.
+        /// </summary>
         public static string Encode(string url)
         {
-            _ = HttpUtility.UrlEncode(url, Encoding.UTF8);
-            return url;
+            return new Uri(url).AbsoluteUri;
         }
         /// <summary>
         /// Cuts off the last path segment, e.g. "a/b/c" gives "a/b". With no slash, or only a

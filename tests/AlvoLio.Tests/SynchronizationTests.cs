@@ -185,6 +185,26 @@ namespace AlvoLio.Tests
         }
 
         [Fact]
+        public void EmptyingTheSynchronizedFolderKeepsIt()
+        {
+            AddNote("emptied", SerializableEntity.GenerateId());
+            DriveEntity drive = AddDrive("P");
+            Synchronize();
+            DeleteDrives(drive);
+
+            SardineAccessor accessor = new SardineAccessor(drive);
+            accessor.Initialize();
+            accessor.EmptySynchronizedFolder();
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(server.Root, "AlvoLio")));
+        }
+
+        [Fact]
+        public void EncodeEscapesSpacesAndKeepsEscapes()
+        {
+            Assert.Equal("http://127.0.0.1/AlvoLio/a%20b%C3%A9/c%20d", SardineHelper.Encode("http://127.0.0.1/AlvoLio/a bé/c%20d"));
+        }
+
+        [Fact]
         public void RefusedPasswordFailsOnlyItsTaskAndRetrySucceeds()
         {
             NoteEntity noteEntity = AddNote("refused", SerializableEntity.GenerateId());

@@ -73,7 +73,11 @@ namespace AlvoLio.Drive.Accessor
                     // skipped.
                     if (attributes.DisplayName.EndsWith(Extensions.DELETED, StringComparison.OrdinalIgnoreCase))
                     {
-                        client.Delete(SardineHelper.GetUrl(driveEntity, attributes)).Wait();
+                        WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, attributes)).Result;
+                        if (!response.IsSuccessful)
+                        {
+                            throw new WebException(response.StatusCode + " " + response.Description);
+                        }
                     }
                 }
                 catch (Exception e)
@@ -115,12 +119,20 @@ namespace AlvoLio.Drive.Accessor
             if (item == null)
             {
                 string url = SardineHelper.GetUrl(driveEntity) + name;
-                client.Mkcol(url);
+                WebDavResponse response = client.Mkcol(url).Result;
+                if (!response.IsSuccessful)
+                {
+                    throw new WebException(response.StatusCode + " " + response.Description);
+                }
             }
             else
             {
                 string url = SardineHelper.GetUrl(driveEntity, item.Resource) + name;
-                client.Mkcol(url);
+                WebDavResponse response = client.Mkcol(url).Result;
+                if (!response.IsSuccessful)
+                {
+                    throw new WebException(response.StatusCode + " " + response.Description);
+                }
             }
         }
 
@@ -131,7 +143,11 @@ namespace AlvoLio.Drive.Accessor
         {
             try
             {
-                client.Delete(SardineHelper.GetUrl(driveEntity, item.Resource));
+                WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, item.Resource)).Result;
+                if (!response.IsSuccessful)
+                {
+                    throw new WebException(response.StatusCode + " " + response.Description);
+                }
             }
             catch (Exception e)
             {
@@ -165,7 +181,11 @@ namespace AlvoLio.Drive.Accessor
             {
                 try
                 {
-                    client.Delete(SardineHelper.GetUrl(driveEntity, resource.Resource));
+                    WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, resource.Resource)).Result;
+                    if (!response.IsSuccessful)
+                    {
+                        throw new WebException(response.StatusCode + " " + response.Description);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -269,9 +289,9 @@ namespace AlvoLio.Drive.Accessor
                 PropfindResponse propfindResponse = response.GetAwaiter().GetResult();
                 if (propfindResponse.IsSuccessful)
                 {
-                    // Only the last segment of the listed path is used. It identifies the entry
-                    // that PROPFIND returns for the listed folder itself.
-                    FileInfo directoryInfo = new FileInfo(new Uri(url).AbsolutePath);
+                    // Only the last segment of the listed path, without its closing slash, is used.
+                    // It identifies the entry that PROPFIND returns for the listed folder itself.
+                    string directoryName = Path.GetFileName(new Uri(url).AbsolutePath.TrimEnd('/'));
                     foreach (var resource in propfindResponse.Resources)
                     {
 
@@ -280,7 +300,7 @@ namespace AlvoLio.Drive.Accessor
                         string name = string.IsNullOrWhiteSpace(resource.DisplayName) ? Path.GetFileName(resource.Uri) : resource.DisplayName;
 
                         // 记录 Url 以备随机访问之需
-                        if (!directoryInfo.Name.Equals(name))
+                        if (!directoryName.Equals(name))
                         {
                             // A missing length or modification date becomes 0. ModificationDate is
                             // in Unix milliseconds.
