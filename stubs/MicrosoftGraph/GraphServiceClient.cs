@@ -58,11 +58,8 @@ namespace Microsoft.Graph
 
     public class DriveRequestBuilder
     {
-        private readonly LocalDrive drive;
-
         internal DriveRequestBuilder(LocalDrive drive)
         {
-            this.drive = drive;
             Items = new DriveItemsCollectionRequestBuilder(drive);
             Root = new DriveItemRequestBuilder(drive, "/");
             Special = new DriveSpecialCollectionRequestBuilder(drive);
@@ -73,11 +70,6 @@ namespace Microsoft.Graph
         public DriveItemRequestBuilder Root { get; }
 
         public DriveSpecialCollectionRequestBuilder Special { get; }
-
-        public DriveSearchRequestBuilder Search(string q)
-        {
-            return new DriveSearchRequestBuilder(drive, q);
-        }
     }
 
     public class DriveItemsCollectionRequestBuilder
@@ -161,12 +153,9 @@ namespace Microsoft.Graph
             return Task.Run(() => drive.Delete(id));
         }
 
-        /// <summary>
-        /// Makes the folder the item names in this one.
-        /// </summary>
-        public Task PutAsync(DriveItem driveItem)
+        public Task<DriveItem> GetAsync()
         {
-            return Task.Run(() => Directory.CreateDirectory(drive.Child(drive.Local(id), driveItem.Name)));
+            return Task.Run(() => drive.Get(id));
         }
 
         /// <summary>
@@ -205,6 +194,8 @@ namespace Microsoft.Graph
         IDriveItemChildrenCollectionRequest WithMaxRetry(int maxRetry);
 
         Task<IDriveItemChildrenCollectionPage> GetAsync();
+
+        Task<DriveItem> AddAsync(DriveItem driveItem);
     }
 
     public interface IDriveItemChildrenCollectionPage
@@ -233,6 +224,19 @@ namespace Microsoft.Graph
         public Task<IDriveItemChildrenCollectionPage> GetAsync()
         {
             return Task.Run<IDriveItemChildrenCollectionPage>(() => new DriveItemChildrenCollectionPage(drive.Children(id)));
+        }
+
+        /// <summary>
+        /// Makes the folder the item names in this one.
+        /// </summary>
+        public Task<DriveItem> AddAsync(DriveItem driveItem)
+        {
+            return Task.Run(() =>
+            {
+                string local = drive.Child(drive.Existing(id), driveItem.Name);
+                Directory.CreateDirectory(local);
+                return drive.Get(drive.Id(local));
+            });
         }
     }
 
@@ -326,55 +330,6 @@ namespace Microsoft.Graph
         {
             return Task.FromResult(new UploadSession { Drive = drive, Id = id, Dates = item.FileSystemInfo });
         }
-    }
-
-    public class DriveSearchRequestBuilder
-    {
-        private readonly LocalDrive drive;
-        private readonly string q;
-
-        internal DriveSearchRequestBuilder(LocalDrive drive, string q)
-        {
-            this.drive = drive;
-            this.q = q;
-        }
-
-        public DriveSearchRequest Request()
-        {
-            return new DriveSearchRequest(drive, q);
-        }
-    }
-
-    public class DriveSearchRequest
-    {
-        private readonly LocalDrive drive;
-        private readonly string q;
-
-        internal DriveSearchRequest(LocalDrive drive, string q)
-        {
-            this.drive = drive;
-            this.q = q;
-        }
-
-        public DriveSearchRequest WithMaxRetry(int maxRetry)
-        {
-            return this;
-        }
-
-        public Task<DriveSearchCollectionPage> GetAsync()
-        {
-            return Task.Run(() => new DriveSearchCollectionPage(drive.Search(q)));
-        }
-    }
-
-    public class DriveSearchCollectionPage
-    {
-        internal DriveSearchCollectionPage(IList<DriveItem> currentPage)
-        {
-            CurrentPage = currentPage;
-        }
-
-        public IList<DriveItem> CurrentPage { get; }
     }
 
     public class DriveItem
@@ -482,12 +437,9 @@ namespace Microsoft.Graph
             return Directory.EnumerateFileSystemEntries(Existing(id)).Select(entry => Describe(entry)).ToList();
         }
 
-        internal List<DriveItem> Search(string q)
+        internal DriveItem Get(string id)
         {
-            return Directory.EnumerateFileSystemEntries(root, "*", SearchOption.AllDirectories)
-                .Where(entry => Path.GetFileName(entry).IndexOf(q, StringComparison.OrdinalIgnoreCase) >= 0)
-                .OrderBy(entry => entry, StringComparer.Ordinal)
-                .Select(entry => Describe(entry)).ToList();
+            return Describe(Existing(id));
         }
 
         internal byte[] Read(string id)
@@ -542,7 +494,7 @@ namespace Microsoft.Graph
             }
         }
 
-        private string Existing(string id)
+        internal string Existing(string id)
         {
             string local = Local(id);
             if (!File.Exists(local) && !Directory.Exists(local))

@@ -139,5 +139,28 @@ namespace AlvoLio.Tests
             OneDriveAuthenticator.SaveCredentials(JsonConvert.DeserializeObject<Token>(Json), Json);
             Scenario(Constants.OneDrive, () => new OneDriveAccessor(), OneDriveAuthenticator.IsValid, OneDriveAuthenticator.Clear, Path.Combine(folder, "Apps", "AlvoLio"));
         }
+
+        /// <summary>
+        /// A file made with no parent item goes into the drive's root, where it is then found.
+        /// </summary>
+        [Fact]
+        public void OneDriveCreatesFileInRootAndFindsIt()
+        {
+            string folder = Folder("ALVOLIO_ONEDRIVE_FOLDER");
+            OneDriveAuthenticator.SaveCredentials(JsonConvert.DeserializeObject<Token>(Json), Json);
+            OneDriveAccessor accessor = new OneDriveAccessor();
+            string path = TextBundleWrapper.Pack(AddNote("root"));
+            try
+            {
+                accessor.Initialize();
+                accessor.CreateFile(null, "application/zip", path);
+                Assert.True(File.Exists(Path.Combine(folder, Path.GetFileName(path))));
+                Assert.True(accessor.Exists(accessor.ListRoot().Find(item => item.Name == Path.GetFileName(path))));
+            }
+            finally
+            {
+                OneDriveAuthenticator.Clear();
+            }
+        }
     }
 }

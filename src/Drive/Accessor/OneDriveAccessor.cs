@@ -74,12 +74,11 @@ namespace AlvoLio.Drive.Accessor
 
         override public void CreateFile(DriveFileItem<DriveItem> item, string mimeType, string path)
         {
-            // item is read here before the null check below, so a null item throws at this point
-            // and the root branch is never reached.
+            // A null item, the drive root, names no dates, so the service sets them.
             Microsoft.Graph.FileSystemInfo fileSystemInfo = new Microsoft.Graph.FileSystemInfo()
             {
-                CreatedDateTime = item.CreationDateTime,
-                LastModifiedDateTime = item.ModificationDateTime
+                CreatedDateTime = item?.CreationDateTime,
+                LastModifiedDateTime = item?.ModificationDateTime
             };
             FileInfo fileInfo = new FileInfo(path);
             DriveItemUploadableProperties driveItemUploadableProperties = new DriveItemUploadableProperties
@@ -112,6 +111,7 @@ namespace AlvoLio.Drive.Accessor
             catch (Exception e)
             {
                 Logs.Print(e);
+                throw;
             }
             finally
             {
@@ -120,8 +120,7 @@ namespace AlvoLio.Drive.Accessor
         }
 
         /// <summary>
-        /// The new folder is sent with PUT to the parent item itself rather than POSTed to its
-        /// children.
+        /// The new folder is POSTed to the children of the parent item, or of the root.
         /// </summary>
         override public void CreateFolder(DriveFileItem<DriveItem> item, string name)
         {
@@ -132,12 +131,12 @@ namespace AlvoLio.Drive.Accessor
             };
             if (null == item)
             {
-                client.Me.Drive.Root.Request().WithMaxRetry(maxRetry).PutAsync(driveItem).Wait();
+                client.Me.Drive.Root.Children.Request().WithMaxRetry(maxRetry).AddAsync(driveItem).Wait();
             }
             else
             {
                 DriveItem file = item.Resource;
-                client.Me.Drive.Items[file.Id].Request().WithMaxRetry(maxRetry).PutAsync(driveItem).Wait();
+                client.Me.Drive.Items[file.Id].Children.Request().WithMaxRetry(maxRetry).AddAsync(driveItem).Wait();
             }
         }
 
@@ -179,14 +178,14 @@ namespace AlvoLio.Drive.Accessor
         }
 
         /// <summary>
-        /// Searches the drive with the text "id=" plus the ID; the result only tells whether the
-        /// first page holds any match.
+        /// Gets the item by its ID; the service throws rather than answering null when the ID is
+        /// unknown.
         /// </summary>
         override public bool Exists(DriveFileItem<DriveItem> item)
         {
             DriveItem driveItem = item.Resource;
-            var result = client.Me.Drive.Search("id=" + driveItem.Id).Request().WithMaxRetry(maxRetry).GetAsync().GetAwaiter().GetResult();
-            return result.CurrentPage.Count>0;
+            var result = client.Me.Drive.Items[driveItem.Id].Request().WithMaxRetry(maxRetry).GetAsync().GetAwaiter().GetResult();
+            return null != result;
         }
 
         /// <summary>
@@ -262,6 +261,7 @@ namespace AlvoLio.Drive.Accessor
             catch (Exception e)
             {
                 Logs.Print(e);
+                throw;
             }
             finally
             {
@@ -299,6 +299,7 @@ namespace AlvoLio.Drive.Accessor
             catch (Exception e)
             {
                 Logs.Print(e);
+                throw;
             }
             finally
             {
