@@ -132,8 +132,8 @@ namespace AlvoLio.Drive.Accessor
                     DownloadArg da = new DownloadArg(file.PathLower, file.Rev);
                     TaskAwaiter<IDownloadResponse<FileMetadata>> awater = client.Files.DownloadAsync(da).GetAwaiter();
                     Stream network = awater.GetResult().GetContentAsStreamAsync().GetAwaiter().GetResult();
-                    // A failed copy is logged rather than thrown, which can leave a partial file
-                    // at the destination.
+                    // A failed copy is logged and thrown to the caller; the partial file stays at
+                    // the destination.
                     try
                     {
                         network.CopyTo(fs);
@@ -141,6 +141,7 @@ namespace AlvoLio.Drive.Accessor
                     catch (Exception e)
                     {
                         Logs.Print(e);
+                        throw;
                     }
                     finally
                     {
@@ -290,7 +291,7 @@ namespace AlvoLio.Drive.Accessor
                             {
                                 // The offset is the number of bytes already sent, so every chunk
                                 // before the current one must have been full size.
-                                UploadSessionCursor uploadSessionCursor = new UploadSessionCursor(sessionId, (ulong)(chunkSize * index));
+                                UploadSessionCursor uploadSessionCursor = new UploadSessionCursor(sessionId, (ulong)chunkSize * (ulong)index);
                                 if (index == (iMaxChunks - 1))
                                 {
                                     // Overwrite mode replaces an existing file at the destination,
