@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Auth.OAuth2.Requests;
+using Google.Apis.Download;
 using Google.Apis.Drive.v3;
 using Google.Apis.Drive.v3.Data;
 using Google.Apis.Http;
@@ -85,8 +86,8 @@ namespace AlvoLio.Drive.Accessor
         }
 
         /// <summary>
-        /// A null item uploads into the drive root. Upload failures are logged, not thrown, so the
-        /// caller cannot tell whether the file was created.
+        /// A null item uploads into the drive root. Upload failures are logged and thrown to the
+        /// caller.
         /// </summary>
         override public void CreateFile(DriveFileItem<Google.Apis.Drive.v3.Data.File> item, string mimeType, string path)
         {
@@ -112,18 +113,23 @@ namespace AlvoLio.Drive.Accessor
                 {
                     var requestCreate = drive.Files.Create(fileMetadata, stream, mimeType);
                     // Upload() reports failure through its returned progress rather than by
-                    // throwing, so an upload error may not reach the catch below.
-                    requestCreate.Upload();
+                    // throwing, so a failed progress is thrown here.
+                    IUploadProgress progress = requestCreate.Upload();
+                    if (progress.Status == UploadStatus.Failed)
+                    {
+                        throw progress.Exception;
+                    }
                 }
                 catch (Exception e)
                 {
                     Logs.Print(e);
+                    throw;
                 }
             }
         }
 
         /// <summary>
-        /// Unlike CreateFile, a failed request here throws to the caller.
+        /// As in CreateFile, a failed request throws to the caller.
         /// </summary>
         override public void CreateFolder(DriveFileItem<Google.Apis.Drive.v3.Data.File> item, string name)
         {
@@ -170,11 +176,16 @@ namespace AlvoLio.Drive.Accessor
             {
                 try
                 {
-                    request.Download(stream);
+                    IDownloadProgress progress = request.DownloadWithStatus(stream);
+                    if (progress.Status == DownloadStatus.Failed)
+                    {
+                        throw progress.Exception;
+                    }
                 }
                 catch (Exception e)
                 {
                     Logs.Print(e);
+                    throw;
                 }
             }
         }
@@ -306,11 +317,16 @@ namespace AlvoLio.Drive.Accessor
                 try
                 {
                     var requestUpdate = drive.Files.Update(file, item.Resource.Id, stream, file.MimeType);
-                    requestUpdate.Upload();
+                    IUploadProgress progress = requestUpdate.Upload();
+                    if (progress.Status == UploadStatus.Failed)
+                    {
+                        throw progress.Exception;
+                    }
                 }
                 catch (Exception e)
                 {
                     Logs.Print(e);
+                    throw;
                 }
             }
         }
@@ -362,11 +378,16 @@ namespace AlvoLio.Drive.Accessor
                 try
                 {
                     var requestCreate = drive.Files.Create(fileMetadata, stream, mimeType);
-                    requestCreate.Upload();
+                    IUploadProgress progress = requestCreate.Upload();
+                    if (progress.Status == UploadStatus.Failed)
+                    {
+                        throw progress.Exception;
+                    }
                 }
                 catch (Exception e)
                 {
                     Logs.Print(e);
+                    throw;
                 }
             }
         }
