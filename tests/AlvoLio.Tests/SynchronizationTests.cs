@@ -199,6 +199,21 @@ namespace AlvoLio.Tests
         }
 
         [Fact]
+        public void RefusedDownloadThrows()
+        {
+            NoteEntity noteEntity = AddNote("vanished", SerializableEntity.GenerateId());
+            DriveEntity drive = AddDrive("P");
+            Synchronize();
+            DeleteDrives(drive);
+
+            SardineAccessor accessor = new SardineAccessor(drive);
+            accessor.Initialize();
+            var item = accessor.ListSynchronizedFolder().Find(listed => listed.Name.StartsWith(noteEntity.Identifier));
+            accessor.Rename(item, "moved" + item.Name);
+            Assert.Throws<WebException>(() => accessor.Download(item, Path.Combine(server.Root, "vanished")));
+        }
+
+        [Fact]
         public void EncodeEscapesSpacesAndKeepsEscapes()
         {
             Assert.Equal("http://127.0.0.1/AlvoLio/a%20b%C3%A9/c%20d", SardineHelper.Encode("http://127.0.0.1/AlvoLio/a bé/c%20d"));

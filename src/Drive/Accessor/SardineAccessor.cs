@@ -102,7 +102,11 @@ namespace AlvoLio.Drive.Accessor
 
                 try
                 {
-                    client.PutFile(url + fi.Name, fileStream, mimeType).Wait();
+                    WebDavResponse response = client.PutFile(url + fi.Name, fileStream, mimeType).Result;
+                    if (!response.IsSuccessful)
+                    {
+                        throw new WebException(response.StatusCode + " " + response.Description);
+                    }
                 }
                 catch (Exception e)
                 {
@@ -164,6 +168,10 @@ namespace AlvoLio.Drive.Accessor
             string source = SardineHelper.GetUrl(driveEntity, item.Resource);
             var inputStreamTask = client.GetRawFile(SardineHelper.Encode(source));
             WebDavStreamResponse wdsr = inputStreamTask.GetAwaiter().GetResult();
+            if (!wdsr.IsSuccessful)
+            {
+                throw new WebException(wdsr.StatusCode + " " + wdsr.Description);
+            }
             using (var fileStream = File.Create(destination))
             {
                 wdsr.Stream.CopyTo(fileStream);
@@ -227,7 +235,11 @@ namespace AlvoLio.Drive.Accessor
             string url = SardineHelper.GetUrl(driveEntity, item.Resource);
             string parent = SardineHelper.GetParent(url);
             string destination = parent + "/" + name;
-            client.Move(url, destination).Wait();
+            WebDavResponse response = client.Move(url, destination).Result;
+            if (!response.IsSuccessful)
+            {
+                throw new WebException(response.StatusCode + " " + response.Description);
+            }
         }
 
         /// <summary>
@@ -240,7 +252,11 @@ namespace AlvoLio.Drive.Accessor
             {
                 try
                 {
-                    client.PutFile(item.Url, fileStream).Wait();
+                    WebDavResponse response = client.PutFile(item.Url, fileStream).Result;
+                    if (!response.IsSuccessful)
+                    {
+                        throw new WebException(response.StatusCode + " " + response.Description);
+                    }
                 }
                 catch (Exception e)
                 {
