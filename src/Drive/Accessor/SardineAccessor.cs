@@ -66,14 +66,14 @@ namespace AlvoLio.Drive.Accessor
         {
             foreach (var item in ListSynchronizedFolder())
             {
-                WebDavResource attributes = item.Resource;
+                WebDavResource resource = item.Resource;
                 try
                 {
                     // A null DisplayName throws here. It is logged, and only that entry is
                     // skipped.
-                    if (attributes.DisplayName.EndsWith(Extensions.DELETED, StringComparison.OrdinalIgnoreCase))
+                    if (resource.DisplayName.EndsWith(Extensions.DELETED, StringComparison.OrdinalIgnoreCase))
                     {
-                        WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, attributes)).Result;
+                        WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, resource)).Result;
                         if (!response.IsSuccessful)
                         {
                             throw new WebException(response.StatusCode + " " + response.Description);
@@ -166,17 +166,16 @@ namespace AlvoLio.Drive.Accessor
         public override void Download(DriveFileItem<WebDavResource> item, string destination)
         {
             string source = SardineHelper.GetUrl(driveEntity, item.Resource);
-            var inputStreamTask = client.GetRawFile(SardineHelper.Encode(source));
-            WebDavStreamResponse wdsr = inputStreamTask.GetAwaiter().GetResult();
-            if (!wdsr.IsSuccessful)
+            WebDavStreamResponse response = client.GetRawFile(SardineHelper.Encode(source)).GetAwaiter().GetResult();
+            if (!response.IsSuccessful)
             {
-                throw new WebException(wdsr.StatusCode + " " + wdsr.Description);
+                throw new WebException(response.StatusCode + " " + response.Description);
             }
             using (var fileStream = File.Create(destination))
             {
-                wdsr.Stream.CopyTo(fileStream);
+                response.Stream.CopyTo(fileStream);
             }
-            wdsr.Dispose();
+            response.Dispose();
         }
 
         /// <summary>
@@ -185,11 +184,11 @@ namespace AlvoLio.Drive.Accessor
         /// </summary>
         public override void EmptySynchronizedFolder()
         {
-            foreach (DriveFileItem<WebDavResource> resource in ListSynchronizedFolder())
+            foreach (DriveFileItem<WebDavResource> item in ListSynchronizedFolder())
             {
                 try
                 {
-                    WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, resource.Resource)).Result;
+                    WebDavResponse response = client.Delete(SardineHelper.GetUrl(driveEntity, item.Resource)).Result;
                     if (!response.IsSuccessful)
                     {
                         throw new WebException(response.StatusCode + " " + response.Description);
@@ -273,12 +272,12 @@ namespace AlvoLio.Drive.Accessor
         public override void UploadToSynchronizedFolder(string path, CustomProperty property, string mimeType)
         {
             FileInfo fi = new FileInfo(path);
-            string erl = this.driveEntity.Url + this.synchronizationDirectory + "/" + fi.Name;
+            string url = this.driveEntity.Url + this.synchronizationDirectory + "/" + fi.Name;
             using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 try
                 {
-                    WebDavResponse response = this.client.PutFile(erl, fileStream, mimeType).Result;
+                    WebDavResponse response = this.client.PutFile(url, fileStream, mimeType).Result;
                     if (!response.IsSuccessful)
                     {
                         throw new WebException(response.StatusCode + " " + response.Description);
@@ -301,8 +300,7 @@ namespace AlvoLio.Drive.Accessor
 
             try
             {
-                var response = client.Propfind(url);
-                PropfindResponse propfindResponse = response.GetAwaiter().GetResult();
+                PropfindResponse propfindResponse = client.Propfind(url).GetAwaiter().GetResult();
                 if (propfindResponse.IsSuccessful)
                 {
                     // Only the last segment of the listed path, without its closing slash, is used.
