@@ -37,7 +37,7 @@ namespace AlvoLio.Drive.Accessor
                 throw new Exception("Access token is empty.");
             }
 
-            DropboxClientConfig cfg = new DropboxClientConfig
+            DropboxClientConfig config = new DropboxClientConfig
             {
                 MaxRetriesOnError = maxRetry,
                 HttpClient = new HttpClient(new WebRequestHandler
@@ -51,9 +51,9 @@ namespace AlvoLio.Drive.Accessor
                 }
             };
 
-            cfg.HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            config.HttpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
-            client = new DropboxClient(token, cfg);
+            client = new DropboxClient(token, config);
 
             initializationTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
         }
@@ -64,9 +64,9 @@ namespace AlvoLio.Drive.Accessor
         /// </summary>
         public override void Clean()
         {
-            foreach (DriveFileItem<Metadata> i in ListSynchronizedFolder())
+            foreach (DriveFileItem<Metadata> item in ListSynchronizedFolder())
             {
-                Metadata metadata = i.Resource;
+                Metadata metadata = item.Resource;
                 try
                 {
                     if (metadata.Name.EndsWith(Extensions.DELETED, StringComparison.OrdinalIgnoreCase))
@@ -129,9 +129,9 @@ namespace AlvoLio.Drive.Accessor
                 using (FileStream fs = System.IO.File.Create(destination))
                 {
                     FileMetadata file = (FileMetadata)metadata;
-                    DownloadArg da = new DownloadArg(file.PathLower, file.Rev);
-                    TaskAwaiter<IDownloadResponse<FileMetadata>> awater = client.Files.DownloadAsync(da).GetAwaiter();
-                    Stream network = awater.GetResult().GetContentAsStreamAsync().GetAwaiter().GetResult();
+                    DownloadArg arg = new DownloadArg(file.PathLower, file.Rev);
+                    TaskAwaiter<IDownloadResponse<FileMetadata>> awaiter = client.Files.DownloadAsync(arg).GetAwaiter();
+                    Stream network = awaiter.GetResult().GetContentAsStreamAsync().GetAwaiter().GetResult();
                     // A failed copy is logged and thrown to the caller; the partial file stays at
                     // the destination.
                     try
@@ -156,9 +156,9 @@ namespace AlvoLio.Drive.Accessor
         /// </summary>
         public override void EmptySynchronizedFolder()
         {
-            foreach (DriveFileItem<Metadata> i in ListSynchronizedFolder())
+            foreach (DriveFileItem<Metadata> item in ListSynchronizedFolder())
             {
-                Metadata metadata = i.Resource;
+                Metadata metadata = item.Resource;
                 try
                 {
                     client.Files.DeleteV2Async(metadata.PathLower).Wait();
@@ -175,9 +175,7 @@ namespace AlvoLio.Drive.Accessor
             Metadata metadata = item.Resource;
             GetMetadataArg getMetadataArg = new GetMetadataArg(metadata.PathLower);
 
-            Task<Metadata> awaiter = client.Files.GetMetadataAsync(getMetadataArg);
-
-            metadata = awaiter.GetAwaiter().GetResult();
+            metadata = client.Files.GetMetadataAsync(getMetadataArg).GetAwaiter().GetResult();
 
             return metadata != null;
         }
@@ -191,8 +189,7 @@ namespace AlvoLio.Drive.Accessor
                 FolderMetadata folder = (FolderMetadata)metadata;
                 ListFolderArg arg = new ListFolderArg(folder.PathLower, false, false, false, false, true);
 
-                Task<ListFolderResult> awaiter = client.Files.ListFolderAsync(arg);
-                ListFolderResult result = awaiter.GetAwaiter().GetResult();
+                ListFolderResult result = client.Files.ListFolderAsync(arg).GetAwaiter().GetResult();
                 List(item, result, list);
             }
 
@@ -205,8 +202,7 @@ namespace AlvoLio.Drive.Accessor
 
             ListFolderArg arg = new ListFolderArg(string.Empty, false, false, false, false, true);
 
-            Task<ListFolderResult> awaiter = client.Files.ListFolderAsync(arg);
-            ListFolderResult result = awaiter.GetAwaiter().GetResult();
+            ListFolderResult result = client.Files.ListFolderAsync(arg).GetAwaiter().GetResult();
             return List(null, result, list);
         }
 
@@ -215,8 +211,7 @@ namespace AlvoLio.Drive.Accessor
             List<DriveFileItem<Metadata>> list = new List<DriveFileItem<Metadata>>();
             ListFolderArg arg = new ListFolderArg(string.Empty, false, false, false, false, true);
 
-            Task<ListFolderResult> awaiter = client.Files.ListFolderAsync(arg);
-            ListFolderResult result = awaiter.GetAwaiter().GetResult();
+            ListFolderResult result = client.Files.ListFolderAsync(arg).GetAwaiter().GetResult();
             return List(null, result, list);
         }
 
@@ -271,20 +266,20 @@ namespace AlvoLio.Drive.Accessor
                 {
                     // Rounds up so a partial final chunk is counted; 300 KiB gives three chunks of
                     // 128, 128 and 44 KiB.
-                    int iMaxChunks = (int)Math.Ceiling((double)stream.Length / (double)chunkSize);
+                    int chunkCount = (int)Math.Ceiling((double)stream.Length / chunkSize);
                     byte[] buffer = new byte[chunkSize];
                     string sessionId = null;
-                    for (int index = 0; index < iMaxChunks; index++)
+                    for (int index = 0; index < chunkCount; index++)
                     {
-                        int iRead = stream.Read(buffer, 0, chunkSize);
+                        int bytesRead = stream.Read(buffer, 0, chunkSize);
                         // Wraps only the bytes actually read, so the short last chunk does not
                         // send stale data from the reused buffer.
-                        using (MemoryStream memStream = new MemoryStream(buffer, 0, iRead))
+                        using (MemoryStream memStream = new MemoryStream(buffer, 0, bytesRead))
                         {
                             if (index == 0)
                             {
-                                UploadSessionStartArg start_arg = new UploadSessionStartArg();
-                                TaskAwaiter<UploadSessionStartResult> awaiter = client.Files.UploadSessionStartAsync(start_arg, memStream).GetAwaiter();
+                                UploadSessionStartArg startArg = new UploadSessionStartArg();
+                                TaskAwaiter<UploadSessionStartResult> awaiter = client.Files.UploadSessionStartAsync(startArg, memStream).GetAwaiter();
                                 sessionId = awaiter.GetResult().SessionId;
                             }
                             else
@@ -292,19 +287,19 @@ namespace AlvoLio.Drive.Accessor
                                 // The offset is the number of bytes already sent, so every chunk
                                 // before the current one must have been full size.
                                 UploadSessionCursor uploadSessionCursor = new UploadSessionCursor(sessionId, (ulong)chunkSize * (ulong)index);
-                                if (index == (iMaxChunks - 1))
+                                if (index == (chunkCount - 1))
                                 {
                                     // Overwrite mode replaces an existing file at the destination,
                                     // and the given date is recorded as the client modification
                                     // time.
                                     CommitInfo commitInfoWithSpecificDate = new CommitInfo(destination, WriteMode.Overwrite.Instance, false, modificationDateTime, false);
-                                    UploadSessionFinishArg finish_arg = new UploadSessionFinishArg(uploadSessionCursor, commitInfoWithSpecificDate);
-                                    client.Files.UploadSessionFinishAsync(finish_arg, memStream).Wait();
+                                    UploadSessionFinishArg finishArg = new UploadSessionFinishArg(uploadSessionCursor, commitInfoWithSpecificDate);
+                                    client.Files.UploadSessionFinishAsync(finishArg, memStream).Wait();
                                 }
                                 else
                                 {
-                                    UploadSessionAppendArg append_arg = new UploadSessionAppendArg(uploadSessionCursor);
-                                    client.Files.UploadSessionAppendV2Async(append_arg, memStream).Wait();
+                                    UploadSessionAppendArg appendArg = new UploadSessionAppendArg(uploadSessionCursor);
+                                    client.Files.UploadSessionAppendV2Async(appendArg, memStream).Wait();
                                 }
                             }
                         }
