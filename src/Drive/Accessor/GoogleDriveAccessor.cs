@@ -43,14 +43,14 @@ namespace AlvoLio.Drive.Accessor
         /// </summary>
         override public void Initialize()
         {
-            string _accessToken = GoogleDriveAuthenticator.GetAccessToken();
-            if (string.IsNullOrWhiteSpace(_accessToken))
+            string accessToken = GoogleDriveAuthenticator.GetAccessToken();
+            if (string.IsNullOrWhiteSpace(accessToken))
             {
                 throw new Exception("Access token is empty.");
             }
             BaseClientService.Initializer initializer = new BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleCredential.FromAccessToken(_accessToken),
+                HttpClientInitializer = GoogleCredential.FromAccessToken(accessToken),
                 ApplicationName = "AlvoLio"
             };
             drive = new DriveService(initializer);
@@ -233,9 +233,9 @@ namespace AlvoLio.Drive.Accessor
             string mimeType = file.MimeType;
             if (mimeTypeFolder.Equals(mimeType))
             {
-                FilesResource.ListRequest r = drive.Files.List();
-                r.Q = @"'" + file.Id + @"' in parents and trashed = false";
-                List(item, r, list);
+                FilesResource.ListRequest request = drive.Files.List();
+                request.Q = @"'" + file.Id + @"' in parents and trashed = false";
+                List(item, request, list);
             }
             return list;
         }
@@ -243,9 +243,9 @@ namespace AlvoLio.Drive.Accessor
         override public List<DriveFileItem<Google.Apis.Drive.v3.Data.File>> ListRoot()
         {
             List<DriveFileItem<Google.Apis.Drive.v3.Data.File>> list = new List<DriveFileItem<Google.Apis.Drive.v3.Data.File>>();
-            FilesResource.ListRequest r = drive.Files.List();
-            r.Q = @"'root' in parents and trashed = false";
-            return List(null, r, list);
+            FilesResource.ListRequest request = drive.Files.List();
+            request.Q = @"'root' in parents and trashed = false";
+            return List(null, request, list);
         }
 
 
@@ -345,10 +345,10 @@ namespace AlvoLio.Drive.Accessor
             // doubled; "it's" becomes it\'s inside the quoted literal.
             string escapedName = info.Name.Replace(@"\", @"\\").Replace(@"'", @"\'");
             request.Q = @"'appDataFolder' in parents and name = '" + escapedName + @"' and trashed = false";
-            Google.Apis.Drive.v3.Data.FileList fd = request.Execute();
+            Google.Apis.Drive.v3.Data.FileList result = request.Execute();
             // Only the first result page is read here, so deletion covers the matches that page
             // returns.
-            foreach (Google.Apis.Drive.v3.Data.File file in fd.Files)
+            foreach (Google.Apis.Drive.v3.Data.File file in result.Files)
             {
                 try
                 {
