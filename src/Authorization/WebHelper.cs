@@ -56,14 +56,14 @@ namespace AlvoLio.Authorization
         /// </summary>
         public static string ParseAuthorizationCode(string query)
         {
-            Dictionary<string, string> kv = new Dictionary<string, string>();
+            Dictionary<string, string> values = new Dictionary<string, string>();
             string[] parameters = query.Substring(1).Split('&');
             foreach (string parameter in parameters)
             {
-                string[] pairs = parameter.Split(new char[] { '=' }, 2);
-                kv.Add(HttpUtility.UrlDecode(pairs[0]), HttpUtility.UrlDecode(pairs[1]));
+                string[] pair = parameter.Split(new char[] { '=' }, 2);
+                values.Add(HttpUtility.UrlDecode(pair[0]), HttpUtility.UrlDecode(pair[1]));
             }
-            return kv["code"];
+            return values["code"];
         }
 
         /// <summary>
@@ -82,12 +82,12 @@ namespace AlvoLio.Authorization
                 {"code", code}
             };
             HttpClient client = new HttpClient();
-            HttpResponseMessage resposne = await client.PostAsync(url, new FormUrlEncodedContent(data));
+            HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(data));
 
             // responseBody 中有 2 个值很重要
             // 1. accessToken. 用于发起后续的请求
             // 2. refreshToken. 刷新 AccessToken 时使用. AccessToken 具有时效性
-            string responseBody = await resposne.Content.ReadAsStringAsync();
+            string responseBody = await response.Content.ReadAsStringAsync();
             return JsonConvert.DeserializeObject<Token>(responseBody);
         }
 
@@ -114,12 +114,12 @@ namespace AlvoLio.Authorization
             request.Add("redirect_uri", "http://localhost:8260/alvolio");
 
             HttpClient client = new HttpClient();
-            HttpResponseMessage resposne = await client.PostAsync(url, new FormUrlEncodedContent(data));
+            HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(data));
 
             // responseBody 中有 2 个值很重要
             // 1. accessToken. 用于发起后续的请求
             // 2. refreshToken. 刷新 AccessToken 时使用. AccessToken 具有时效性
-            string responseBody = await resposne.Content.ReadAsStringAsync();
+            string responseBody = await response.Content.ReadAsStringAsync();
             return JsonConvert.DeserializeObject<Token>(responseBody);
         }
     }
