@@ -27,8 +27,8 @@ namespace AlvoLio.Network
         public string TokenUrl { get; protected set; }
 
         public abstract string BuildAuthorizationUrl();
-        public abstract string BuildAccessToken(string code);
-        public abstract string BuildRefreshToken(string refreshToken);
+        public abstract string BuildAccessTokenRequest(string code);
+        public abstract string BuildRefreshTokenRequest(string refreshToken);
         public abstract void RefreshAccessToken(string refreshToken);
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace AlvoLio.Network
                     context.Response.ContentType = "text/html; charset=utf-8";
                     context.Response.OutputStream.Write(page, 0, page.Length);
                     context.Response.Close();
-                    GetAccessToken(TokenUrl, BuildAccessToken(code));
+                    GetAccessToken(TokenUrl, BuildAccessTokenRequest(code));
                 }
                 catch (Exception e)
                 {

@@ -51,7 +51,7 @@ namespace AlvoLio.Drive.Authorization
         /// <summary>
         /// Returns a form-encoded body for exchanging an authorization code at the token endpoint.
         /// </summary>
-        public override string BuildAccessToken(string code)
+        public override string BuildAccessTokenRequest(string code)
         {
             NameValueCollection parameters = HttpUtility.ParseQueryString(string.Empty);
 
@@ -68,7 +68,7 @@ namespace AlvoLio.Drive.Authorization
         /// Returns a form-encoded body that asks the token endpoint for a new access token with a
         /// stored refresh token.
         /// </summary>
-        public override string BuildRefreshToken(string refreshToken)
+        public override string BuildRefreshTokenRequest(string refreshToken)
         {
             NameValueCollection parameters = HttpUtility.ParseQueryString(string.Empty);
 
@@ -82,7 +82,7 @@ namespace AlvoLio.Drive.Authorization
 
         public override void RefreshAccessToken(string refreshToken)
         {
-            GetAccessToken(URL_TOKEN, BuildRefreshToken(refreshToken));
+            GetAccessToken(URL_TOKEN, BuildRefreshTokenRequest(refreshToken));
         }
 
         /// <summary>
