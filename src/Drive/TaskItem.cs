@@ -37,12 +37,12 @@ namespace AlvoLio.Drive
             token.ThrowIfCancellationRequested();
             accessor.Initialize();
 
-            Dictionary<string, DriveFileItem<T>> dictionary = new Dictionary<string, DriveFileItem<T>>();
+            Dictionary<string, DriveFileItem<T>> remoteItems = new Dictionary<string, DriveFileItem<T>>();
             foreach (DriveFileItem<T> item in accessor.ListSynchronizedFolder())
             {
                 if (!item.IsDirectory)
                 {
-                    dictionary[item.Name] = item;
+                    remoteItems[item.Name] = item;
                 }
             }
 
@@ -56,7 +56,7 @@ namespace AlvoLio.Drive
             {
                 token.ThrowIfCancellationRequested();
                 string name = Extensions.Split(noteEntity.Identifier, Extensions.TEXT_PACK);
-                if (!dictionary.TryGetValue(name, out DriveFileItem<T> item))
+                if (!remoteItems.TryGetValue(name, out DriveFileItem<T> item))
                 {
                     if (!noteEntity.Deleted)
                     {
@@ -65,7 +65,7 @@ namespace AlvoLio.Drive
                     }
                     continue;
                 }
-                dictionary.Remove(name);
+                remoteItems.Remove(name);
                 long local = noteEntity.ModificationDate / 1000, remote = item.ModificationDate / 1000;
                 if (local > remote)
                 {
@@ -86,7 +86,7 @@ namespace AlvoLio.Drive
                 }
             }
 
-            foreach (DriveFileItem<T> item in dictionary.Values)
+            foreach (DriveFileItem<T> item in remoteItems.Values)
             {
                 token.ThrowIfCancellationRequested();
                 if (item.Name.EndsWith(Extensions.TEXT_PACK, StringComparison.OrdinalIgnoreCase))
