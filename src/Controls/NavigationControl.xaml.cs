@@ -548,8 +548,8 @@ namespace AlvoLio.Controls
             {
                 // Expand and Collapse both just click the header button, which toggles, so each
                 // one reverses the current state.
-                Button collapseButton = ((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem)).ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem))) as Button;
-                collapseButton?.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Button button = ((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem)).ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem))) as Button;
+                button?.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             }
         }
 
@@ -559,8 +559,8 @@ namespace AlvoLio.Controls
             int selectedCategoryIndex = category.SelectedIndex;
             if (selectedCategoryIndex >= 0)
             {
-                Button expandButton = ((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem)).ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem))) as Button;
-                expandButton?.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+                Button button = ((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem)).ContentTemplate.FindName("ButtonCategory", ControlHelper.FindVisualChild<ContentPresenter>((category.ItemContainerGenerator.ContainerFromIndex(selectedCategoryIndex) as ListViewItem))) as Button;
+                button?.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             }
         }
 
@@ -799,10 +799,10 @@ namespace AlvoLio.Controls
             ScrollViewer scrollViewer = sender as ScrollViewer;
             // Remaining distance to the bottom. Example: extent 1000, offset 700, viewport 300
             // gives 0.
-            double verticalOffset = scrollViewer.ExtentHeight - scrollViewer.VerticalOffset - scrollViewer.ViewportHeight;
+            double distanceToBottom = scrollViewer.ExtentHeight - scrollViewer.VerticalOffset - scrollViewer.ViewportHeight;
             // Exact floating point equality; fractional offsets on scaled displays may never give
             // exactly 0.
-            if (scrollViewer.VerticalOffset > 0 && verticalOffset == 0d)
+            if (scrollViewer.VerticalOffset > 0 && distanceToBottom == 0d)
             {
                 Logs.Print("bottom...");
             }
