@@ -20,23 +20,21 @@ namespace AlvoLio.Converters
         /// <returns></returns>
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo cultureInfo)
         {
-            if (value is double)
+            if (value is double fontSize)
             {
-                double target = (double)value;
-                if(parameter is string)
+                if(parameter is string scale)
                 {
-                    string scale = (string)parameter;
                     // The parameter is parsed with the binding culture, so "1.5" may fail where
                     // the decimal separator is a comma, and the size then stays unscaled.
-                    if(double.TryParse(scale, NumberStyles.Float, cultureInfo, out double flag))
+                    if(double.TryParse(scale, NumberStyles.Float, cultureInfo, out double factor))
                     {
                         // A zero or negative factor leaves the size unchanged. Example: 12 with
                         // "1.5" gives 18.
-                        return flag > 0 ? (target * flag) : target;
+                        return factor > 0 ? (fontSize * factor) : fontSize;
                     }
                     else
                     {
-                        return target;
+                        return fontSize;
                     }
                 }
             }
