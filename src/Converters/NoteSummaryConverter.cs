@@ -98,8 +98,8 @@ namespace AlvoLio.Converters
                         // matched case-insensitively.
                         if (index < text.Length)
                         {
-                            string text1 = text.Substring(index, text.Length - index);
-                            inlines.Add(new Run { Text = text1 });
+                            string after = text.Substring(index, text.Length - index);
+                            inlines.Add(new Run { Text = after });
                         }
                     }
                 }
