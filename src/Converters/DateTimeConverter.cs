@@ -18,11 +18,10 @@ namespace AlvoLio.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo cultureInfo)
         {
-            string format = parameter is string ? parameter as string : null;
+            string format = parameter as string;
 
-            if (value is long)
+            if (value is long timeStamp)
             {
-                long timeStamp = (long)value;
                 // MinimumValue.Millisecond is only the millisecond part of the date, between 0 and
                 // 999, so this clamps the timestamp to that small number, not to the full epoch
                 // value.
@@ -32,9 +31,8 @@ namespace AlvoLio.Converters
                 }
                 return DateTimeHelper.Format(timeStamp, string.IsNullOrWhiteSpace(format) ? "F" : format);
             }
-            else if (value is DateTime)
+            else if (value is DateTime dateTime)
             {
-                DateTime dateTime = (DateTime)value;
                 // The DateTimeOffset is built from the DateTime's Kind, so Unspecified and Local
                 // values are treated as local time when converted to Unix milliseconds.
                 DateTimeOffset dateTimeOffset = new DateTimeOffset(dateTime);

@@ -20,10 +20,10 @@ namespace AlvoLio.Converters
         /// <returns></returns>
         public object Convert(object value, Type targetType, object parameter, CultureInfo cultureInfo)
         {
-            if (value is string)
+            if (value is string password)
             {
                 // An empty string gives false. A null value is not a string and gives UnsetValue.
-                return ((string)value).Length > 0;
+                return password.Length > 0;
             }
 
             return DependencyProperty.UnsetValue;
