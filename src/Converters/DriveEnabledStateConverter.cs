@@ -15,22 +15,22 @@ namespace AlvoLio.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo cultureInfo)
         {
-            if (value is DriveEntity driveBackup)
+            if (value is DriveEntity drive)
             {
-                if (1 == driveBackup.Type)
+                if (SerializableEntity.DRIVE_TYPE_GOOGLE_DRIVE == drive.Type)
                 {
                     return GoogleDriveAuthenticator.IsValid();
                 }
-                else if (2 == driveBackup.Type)
+                else if (SerializableEntity.DRIVE_TYPE_DROPBOX == drive.Type)
                 {
                     return DropboxAuthenticator.IsValid();
                 }
-                else if (3 == driveBackup.Type)
+                else if (SerializableEntity.DRIVE_TYPE_ONEDRIVE == drive.Type)
                 {
                     return OneDriveAuthenticator.IsValid();
                 }
                 // Any other type falls back to the entity's own Enabled flag.
-                return driveBackup.Enabled;
+                return drive.Enabled;
             }
             return DependencyProperty.UnsetValue;
         }
