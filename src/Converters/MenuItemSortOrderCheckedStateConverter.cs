@@ -1,3 +1,4 @@
+using AlvoLio.Common;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -21,9 +22,9 @@ namespace AlvoLio.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo cultureInfo)
         {
             // Only a boxed int matches; a long or an enum value falls through to UnsetValue.
-            if (value is int ordered)
+            if (value is int sortOrder)
             {
-                return 1 == ordered;
+                return (int)SortOrder.DESCENDING == sortOrder;
             }
 
             return DependencyProperty.UnsetValue;

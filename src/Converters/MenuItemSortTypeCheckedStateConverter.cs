@@ -1,3 +1,4 @@
+using AlvoLio.Common;
 using AlvoLio.Localization;
 using System;
 using System.Globalization;
@@ -20,11 +21,11 @@ namespace AlvoLio.Converters
                 {
                     if (Languages.CreationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
                     {
-                        return sortingType == 0;
+                        return sortingType == (int)SortType.CREATION;
                     }
                     else if (Languages.ModificationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
                     {
-                        return sortingType == 1;
+                        return sortingType == (int)SortType.MODIFICATION;
                     }
                 }
             }
