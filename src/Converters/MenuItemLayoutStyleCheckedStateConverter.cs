@@ -17,19 +17,19 @@ namespace AlvoLio.Converters
         {
             if (value is int layoutStyle)
             {
-                if (parameter is string binding)
+                if (parameter is string label)
                 {
-                    if (Languages.List.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    if (Languages.List.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         // The enum is converted to int because the bound value arrives as an int.
                         // Reordering ItemLayoutStyle changes which stored numbers match.
                         return layoutStyle == System.Convert.ToInt32(ItemLayoutStyle.LIST);
                     }
-                    else if (Languages.Timeline.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Timeline.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return layoutStyle == System.Convert.ToInt32(ItemLayoutStyle.TIMELINE);
                     }
-                    else if (Languages.TimelineList.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.TimelineList.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return layoutStyle == System.Convert.ToInt32(ItemLayoutStyle.TIMELINE_LIST);
                     }

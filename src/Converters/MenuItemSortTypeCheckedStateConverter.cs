@@ -17,13 +17,13 @@ namespace AlvoLio.Converters
         {
             if (value is int sortingType)
             {
-                if (parameter is string binding)
+                if (parameter is string label)
                 {
-                    if (Languages.CreationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    if (Languages.CreationDate.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return sortingType == (int)SortType.CREATION;
                     }
-                    else if (Languages.ModificationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.ModificationDate.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return sortingType == (int)SortType.MODIFICATION;
                     }

@@ -17,49 +17,49 @@ namespace AlvoLio.Converters
         {
             if (value is NoteEntity note)
             {
-                if (parameter is string binding)
+                if (parameter is string label)
                 {
-                    if (Languages.Pin.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    if (Languages.Pin.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         // Pin and Unpin are mutually exclusive by Pinned, and both are hidden for
                         // trashed notes.
                         return note.Trashed ? Visibility.Collapsed : note.Pinned ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Unpin.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Unpin.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : note.Pinned ? Visibility.Visible : Visibility.Collapsed;
                     }
-                    else if (Languages.Duplicate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Duplicate.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Copy.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Copy.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Move.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Move.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         // Move stays visible for trashed notes too, presumably so they can be
                         // moved out.
                         return Visibility.Visible;
                     }
-                    else if (Languages.Print.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Print.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Import.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Import.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Export.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Export.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.MoveToTrash.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.MoveToTrash.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         return note.Trashed ? Visibility.Collapsed : Visibility.Visible;
                     }
-                    else if (Languages.Delete.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.Delete.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
                         // Delete is the inverse of the rest: it is visible only in the trash,
                         // where MoveToTrash is hidden.
