@@ -51,7 +51,7 @@ namespace AlvoLio.Model
             }
         }
 
-        public ObservableCollection<string> AttachementCollection
+        public ObservableCollection<string> AttachmentCollection
         {
             get
             {
@@ -276,9 +276,9 @@ namespace AlvoLio.Model
                 throw new ArgumentNullException("entity");
             }
 
-            NoteViewModel noteMode = new NoteViewModel(entity);
-            noteMode.LoadAttachments();
-            return noteMode;
+            NoteViewModel noteModel = new NoteViewModel(entity);
+            noteModel.LoadAttachments();
+            return noteModel;
         }
     }
 }
