@@ -74,7 +74,7 @@ namespace AlvoLio.Model
         /// </summary>
         public void LoadFolders()
         {
-            System.Threading.Tasks.Task task = System.Threading.Tasks.Task.Run(() =>
+            Task task = Task.Run(() =>
             {
                 foreach (FolderEntity entity in FolderManager.GetInstance().List(categoryEntity))
                 {

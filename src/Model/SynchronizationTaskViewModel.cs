@@ -36,8 +36,7 @@ namespace AlvoLio.Model
 
         public static SynchronizationTaskViewModel Obtain(SynchronizationTask task)
         {
-            SynchronizationTaskViewModel model = new SynchronizationTaskViewModel(task);
-            return model;
+            return new SynchronizationTaskViewModel(task);
         }
     }
 }
