@@ -67,41 +67,41 @@ public class MarkdownBuilder
         {
             string tag = block.Tag as string;
 
-            StringBuilder style = new StringBuilder();
+            StringBuilder content = new StringBuilder();
             foreach (Inline inline in paragraph.Inlines)
             {
-                // The checkbox container itself is skipped by ParseInline, so style holds only the
+                // The checkbox container itself is skipped by ParseInline, so content holds only the
                 // item text.
-                ParseInline(inline, style);
+                ParseInline(inline, content);
             }
 
             if (string.IsNullOrWhiteSpace(tag))
             {
-                sb.Append(style).Append(Environment.NewLine);
+                sb.Append(content).Append(Environment.NewLine);
             }
             else if ("Header1".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append($"# ").Append(style).Append(Environment.NewLine);
+                sb.Append("# ").Append(content).Append(Environment.NewLine);
             }
             else if ("Header2".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("## ").Append(style).Append(Environment.NewLine);
+                sb.Append("## ").Append(content).Append(Environment.NewLine);
             }
             else if ("Header3".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("### ").Append(style).Append(Environment.NewLine);
+                sb.Append("### ").Append(content).Append(Environment.NewLine);
             }
             else if ("Header4".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("#### ").Append(style).Append(Environment.NewLine);
+                sb.Append("#### ").Append(content).Append(Environment.NewLine);
             }
             else if ("Header5".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("##### ").Append(style).Append(Environment.NewLine);
+                sb.Append("##### ").Append(content).Append(Environment.NewLine);
             }
             else if ("Header6".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("###### ").Append(style).Append(Environment.NewLine);
+                sb.Append("###### ").Append(content).Append(Environment.NewLine);
             }
             else if ("Checklist".Equals(tag, StringComparison.OrdinalIgnoreCase) || "ChecklistChecked".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
@@ -113,28 +113,28 @@ public class MarkdownBuilder
                 {
                     if (box.IsChecked == true)
                     {
-                        sb.Append("- [x] ").Append(style).Append(Environment.NewLine);
+                        sb.Append("- [x] ").Append(content).Append(Environment.NewLine);
                     }
                     else
                     {
-                        sb.Append("- [ ] ").Append(style).Append(Environment.NewLine);
+                        sb.Append("- [ ] ").Append(content).Append(Environment.NewLine);
                     }
                 }
                 else
                 {
-                    sb.Append(style).Append(Environment.NewLine);
+                    sb.Append(content).Append(Environment.NewLine);
                 }
             }
             else if ("BlockQuote".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                sb.Append("> ").Append(style).Append(Environment.NewLine);
+                sb.Append("> ").Append(content).Append(Environment.NewLine);
             }
             else if ("CodeBlock".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
                 // The whole paragraph goes inside a single fence. Its LineBreaks become lines
                 // inside the fence.
                 sb.Append("```").Append(Environment.NewLine)
-                  .Append(style).Append(Environment.NewLine)
+                  .Append(content).Append(Environment.NewLine)
                   .Append("```").Append(Environment.NewLine);
             }
         }
@@ -228,16 +228,16 @@ public class MarkdownBuilder
         {
             // Tables are not supported
         }
-        else if (block is BlockUIContainer buic)
+        else if (block is BlockUIContainer container)
         {
             string tag = block.Tag as string;
             // Files are written with the same image syntax as images.
             if ("Image".Equals(tag, StringComparison.OrdinalIgnoreCase)
                     || "File".Equals(tag, StringComparison.OrdinalIgnoreCase))
             {
-                if (buic.Child is FrameworkElement fe)
+                if (container.Child is FrameworkElement element)
                 {
-                    string? path = fe.Tag as string;
+                    string? path = element.Tag as string;
                     if (!string.IsNullOrWhiteSpace(path))
                     {
                         // Paths already under "assets/" are kept as written. Any other path is
@@ -321,7 +321,7 @@ public class MarkdownBuilder
 
                 if ("InlineCode".Equals(span.Tag as string, StringComparison.OrdinalIgnoreCase))
                 {
-                    spanTextStyle.Append($"`");
+                    spanTextStyle.Append("`");
                 }
 
                 // Bold and italic are exclusive here, so a span that is both is written as bold
