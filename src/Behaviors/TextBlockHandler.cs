@@ -44,11 +44,11 @@ namespace AlvoLio.Behaviors
                 var part = parts[0];
                 if (GetTokenInfo(part, out var token, out var startIndex, out var endIndex))
                 {
-                    var valueLength = token.Length;
+                    var tokenLength = token.Length;
 
                     // A self-closing section has no inner text. Example: "<b>hi</b>" has length 9
                     // and token length 3, so the inner length is 9 - 1 - 6 = 2, giving "hi".
-                    var innerPart = valueLength.Equals(endIndex - startIndex)
+                    var innerPart = tokenLength.Equals(endIndex - startIndex)
                         ? null
                         : part.Substring(token.Length, part.Length - 1 - (token.Length * 2));
 
