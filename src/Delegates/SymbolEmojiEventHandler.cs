@@ -6,5 +6,5 @@ namespace AlvoLio.Delegates
     /// <summary>
     /// Raised with the symbol or emoji the user chose.
     /// </summary>
-    public delegate void SymbolEmojiEventHandler(SymbolEmojiViewModel characterEmojiModel);
+    public delegate void SymbolEmojiEventHandler(SymbolEmojiViewModel emojiModel);
 }
