@@ -129,9 +129,9 @@ namespace AlvoLio.Markup
                     // Indented code runs until a line with less indentation; blank lines inside
                     // stay, trailing ones go.
                     List<string> code = new List<string>();
-                    while (i < lines.Count && TextUtils.TryDetendLine(lines[i], 4, out string detended))
+                    while (i < lines.Count && TextUtils.TryDedentLine(lines[i], 4, out string dedented))
                     {
-                        code.Add(detended);
+                        code.Add(dedented);
                         i++;
                     }
                     while (code.Count > 0 && code[code.Count - 1].Length == 0)
@@ -244,7 +244,7 @@ namespace AlvoLio.Markup
                     }
                     else if (TextUtils.CountIndent(lines[i]) > indent)
                     {
-                        item.Add(TextUtils.DetentLineBestEffort(lines[i], content.Index));
+                        item.Add(TextUtils.DedentLineBestEffort(lines[i], content.Index));
                     }
                     else
                     {

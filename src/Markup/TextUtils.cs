@@ -32,7 +32,7 @@ namespace AlvoLio.Markup
         /// follows, even if less indentation was present. A tab may overshoot: removing 2 columns
         /// from "\tx" drops the whole tab.
         /// </summary>
-        public static string DetentLineBestEffort(string line, int indentCount)
+        public static string DedentLineBestEffort(string line, int indentCount)
         {
             int pos = 0;
             int indent = 0;
@@ -57,11 +57,11 @@ namespace AlvoLio.Markup
             return line.Substring(pos);
         }
         /// <summary>
-        /// Like DetentLineBestEffort, but fails with a null result when text starts before
+        /// Like DedentLineBestEffort, but fails with a null result when text starts before
         /// indentCount columns are consumed. A line made only of whitespace, or empty, still
         /// succeeds.
         /// </summary>
-        public static bool TryDetendLine(string line, int indentCount, out string detendedLine)
+        public static bool TryDedentLine(string line, int indentCount, out string dedentedLine)
         {
             int pos = 0;
             int indent = 0;
@@ -82,11 +82,11 @@ namespace AlvoLio.Markup
                 }
                 else
                 {
-                    detendedLine = null;
+                    dedentedLine = null;
                     return false;
                 }
             }
-            detendedLine = line.Substring(pos);
+            dedentedLine = line.Substring(pos);
             return true;
         }
         /// <summary>

@@ -20,10 +20,10 @@ namespace AlvoLio.Tests
         public void IndentOfListAndCodeLines()
         {
             Assert.Equal(6, TextUtils.CountIndent(" \t  - x"));
-            Assert.Equal("- x", TextUtils.DetentLineBestEffort("  - x", 3));
-            Assert.False(TextUtils.TryDetendLine("  x", 4, out string none));
+            Assert.Equal("- x", TextUtils.DedentLineBestEffort("  - x", 3));
+            Assert.False(TextUtils.TryDedentLine("  x", 4, out string none));
             Assert.Null(none);
-            Assert.True(TextUtils.TryDetendLine("\tcode", 4, out string code));
+            Assert.True(TextUtils.TryDedentLine("\tcode", 4, out string code));
             Assert.Equal("code", code);
         }
 
