@@ -31,7 +31,7 @@ namespace AlvoLio.Controls
         private readonly ObservableCollection<CategoryViewModel> categoryModelCollection = new ObservableCollection<CategoryViewModel>();
 
         public event RoutedEventHandler OpenToday;
-        public event RoutedEventHandler OpenAttachemts;
+        public event RoutedEventHandler OpenAttachments;
         public event RoutedEventHandler OpenTrash;
         public event RoutedEventHandler EmptyTrash;
         public event RoutedEventHandler OpenNotes;
@@ -342,7 +342,7 @@ namespace AlvoLio.Controls
         private void ButtonAttachments_Click(object sender, RoutedEventArgs args)
         {
             selectedFolderModel = null;
-            OpenAttachemts?.Invoke(sender, args);
+            OpenAttachments?.Invoke(sender, args);
         }
 
         private void ButtonTrash_Click(object sender, RoutedEventArgs args)

@@ -101,7 +101,7 @@ namespace AlvoLio.Windows
             DataContext = this;
 
             Navigation.OpenToday += (sender, args) => Fill(PreviewType.TODAY, Query.ListToday());
-            Navigation.OpenAttachemts += (sender, args) => Fill(PreviewType.ATTACHMENTS, Query.ListWithAttachments());
+            Navigation.OpenAttachments += (sender, args) => Fill(PreviewType.ATTACHMENTS, Query.ListWithAttachments());
             Navigation.OpenTrash += (sender, args) => Fill(PreviewType.TRASH, Query.ListTrashed());
             Navigation.EmptyTrash += (sender, args) => Refresh();
             Navigation.OpenNotes += (sender, args) => Fill(PreviewType.NOTES, Query.List());
