@@ -1,3 +1,4 @@
+using AlvoLio.Common;
 using AlvoLio.Localization;
 using System;
 using System.Globalization;
@@ -16,15 +17,15 @@ namespace AlvoLio.Converters
         {
             if (value is int sortingType)
             {
-                if (parameter is string binding)
+                if (parameter is string label)
                 {
-                    if (Languages.CreationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    if (Languages.CreationDate.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
-                        return sortingType == 0;
+                        return sortingType == (int)SortType.CREATION;
                     }
-                    else if (Languages.ModificationDate.Equals(binding, StringComparison.OrdinalIgnoreCase))
+                    else if (Languages.ModificationDate.Equals(label, StringComparison.OrdinalIgnoreCase))
                     {
-                        return sortingType == 1;
+                        return sortingType == (int)SortType.MODIFICATION;
                     }
                 }
             }
