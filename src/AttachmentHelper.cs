@@ -21,24 +21,23 @@ namespace AlvoLio
         /// </summary>
         public static SortedDictionary<string, string> Copy(NoteEntity noteEntity, string[] fileNames)
         {
-            SortedDictionary<string, string> sortedDictionary = new SortedDictionary<string, string>();
+            SortedDictionary<string, string> copies = new SortedDictionary<string, string>();
             string assets = DirectoryHelper.GetAssets(noteEntity);
-            string[] array = fileNames;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < fileNames.Length; i++)
             {
-                string text = array[i];
+                string source = fileNames[i];
                 // GetAttributes throws when the path does not exist, so a vanished source aborts
                 // the whole batch, not just that file.
-                FileAttributes attributes = File.GetAttributes(text);
+                FileAttributes attributes = File.GetAttributes(source);
                 if (!attributes.HasFlag(FileAttributes.Directory))
                 {
-                    string destFileName = Path.Combine(assets, Path.GetFileName(text));
+                    string destFileName = Path.Combine(assets, Path.GetFileName(source));
                     // The name is made unique before copying, so File.Copy never overwrites an
                     // attachment that is already stored.
                     destFileName = NameHelper.CheckDuplicates(destFileName);
                     try
                     {
-                        File.Copy(text, destFileName);
+                        File.Copy(source, destFileName);
                     }
                     catch (Exception ex)
                     {
@@ -48,11 +47,11 @@ namespace AlvoLio
                     // receive a destination that failed to copy.
                     if (File.Exists(destFileName))
                     {
-                        sortedDictionary.Add(text, destFileName);
+                        copies.Add(source, destFileName);
                     }
                 }
             }
-            return sortedDictionary;
+            return copies;
         }
 
         public static string GetAttachment(NoteEntity noteEntity, string name)
@@ -139,11 +138,11 @@ namespace AlvoLio
         public static string ExportAttachments(string destination)
         {
             QueryManager queryManager = new QueryManager();
-            List<NoteEntity> list = queryManager.List();
-            if (list.Count > 0)
+            List<NoteEntity> notes = queryManager.List();
+            if (notes.Count > 0)
             {
-                List<string> list2 = new List<string>();
-                foreach (NoteEntity item in list)
+                List<string> paths = new List<string>();
+                foreach (NoteEntity item in notes)
                 {
                     string attachments = item.Attachments;
                     if (!string.IsNullOrWhiteSpace(attachments))
@@ -154,13 +153,13 @@ namespace AlvoLio
                             string attachment = GetAttachment(item, name);
                             if (File.Exists(attachment))
                             {
-                                list2.Add(attachment);
+                                paths.Add(attachment);
                             }
                         }
                     }
                 }
                 ShapeZip shapeZip = new ShapeZip();
-                shapeZip.Zip(list2, destination);
+                shapeZip.Zip(paths, destination);
             }
             return destination;
         }
@@ -173,11 +172,10 @@ namespace AlvoLio
         {
             string assets = DirectoryHelper.GetAssets(sourceEntity);
             string[] files = Directory.GetFiles(assets);
-            string[] array = files;
-            foreach (string text in array)
+            foreach (string file in files)
             {
-                string to = Path.Combine(DirectoryHelper.GetAssets(destinationEntity), Path.GetFileName(text));
-                IO.Copy(text, to);
+                string to = Path.Combine(DirectoryHelper.GetAssets(destinationEntity), Path.GetFileName(file));
+                IO.Copy(file, to);
             }
         }
 
@@ -185,11 +183,10 @@ namespace AlvoLio
         {
             string assets = DirectoryHelper.GetAssets(noteEntity);
             string[] files = Directory.GetFiles(assets);
-            string[] array = files;
-            foreach (string text in array)
+            foreach (string file in files)
             {
-                string text2 = Path.Combine(destination, Path.GetFileName(text));
-                IO.Copy(text, text2);
+                string target = Path.Combine(destination, Path.GetFileName(file));
+                IO.Copy(file, target);
             }
         }
 
@@ -198,8 +195,8 @@ namespace AlvoLio
         /// </summary>
         public static string CopyToAssets(string source, NoteEntity noteEntity)
         {
-            string text = NameHelper.CheckDuplicates(Path.Combine(DirectoryHelper.GetAssets(noteEntity), Path.GetFileName(source)));
-            return IO.Copy(source, text);
+            string destination = NameHelper.CheckDuplicates(Path.Combine(DirectoryHelper.GetAssets(noteEntity), Path.GetFileName(source)));
+            return IO.Copy(source, destination);
         }
 
         /// <summary>
@@ -210,8 +207,8 @@ namespace AlvoLio
         {
             string filename = NameHelper.GenerateRandomFileName("jpeg");
             string assets = DirectoryHelper.GetAssets(noteEntity);
-            string text = Path.Combine(assets, filename);
-            using (FileStream fileStream = new FileStream(text, FileMode.Create))
+            string path = Path.Combine(assets, filename);
+            using (FileStream fileStream = new FileStream(path, FileMode.Create))
             {
                 JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder();
                 jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(bitmapSource));
@@ -221,7 +218,7 @@ namespace AlvoLio
                 jpegBitmapEncoder.Save(fileStream);
                 fileStream.Flush();
             }
-            return text;
+            return path;
         }
 
         /// <summary>
@@ -233,14 +230,13 @@ namespace AlvoLio
         {
             string assets = DirectoryHelper.GetAssets(noteEntity);
             string[] files = Directory.GetFiles(assets);
-            string[] array = files;
-            foreach (string text in array)
+            foreach (string file in files)
             {
-                if (!list.Contains(text))
+                if (!list.Contains(file))
                 {
                     try
                     {
-                        File.Delete(text);
+                        File.Delete(file);
                     }
                     catch
                     {
@@ -280,12 +276,12 @@ namespace AlvoLio
 
         public static List<string> ConvertToNames(List<string> list)
         {
-            List<string> list2 = new List<string>();
+            List<string> names = new List<string>();
             foreach (string item in list)
             {
-                list2.Add(Path.GetFileName(item));
+                names.Add(Path.GetFileName(item));
             }
-            return list2;
+            return names;
         }
     }
 }
