@@ -46,8 +46,8 @@ namespace AlvoLio.Backup
                     list.Add(path);
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
 
@@ -84,8 +84,8 @@ namespace AlvoLio.Backup
                     }
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
 
@@ -115,8 +115,8 @@ namespace AlvoLio.Backup
                     list.Add(path);
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
     }
