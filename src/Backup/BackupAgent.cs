@@ -38,7 +38,7 @@ namespace AlvoLio.Backup
                     // This changes the in-memory entity that Generate then reads.
                     if (!fm.Contains(folderId))
                     {
-                        entity.FolderId = long.MaxValue;
+                        entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                     }
 
                     string path = TextBundleWrapper.Generate(entity);
@@ -74,7 +74,7 @@ namespace AlvoLio.Backup
                             long folderId = entity.FolderId;
                             if (!fm.Contains(folderId))
                             {
-                                entity.FolderId = long.MaxValue;
+                                entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                             }
 
                             string path = TextBundleWrapper.Generate(entity);
@@ -107,7 +107,7 @@ namespace AlvoLio.Backup
                     long folderId = entity.FolderId;
                     if (!fm.Contains(folderId))
                     {
-                        entity.FolderId = long.MaxValue;
+                        entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                     }
 
                     string path = TextBundleWrapper.Generate(entity);

@@ -39,7 +39,7 @@ namespace AlvoLio.Manager
 
             // Recreates and stores the default folder if storage lacks it, under the default
             // category.
-            if (!dictionary.ContainsKey(long.MaxValue))
+            if (!dictionary.ContainsKey(SerializableEntity.DEFAULT_FOLDER_ID))
             {
                 FolderEntity entity = GetDefaultFolder();
                 dictionary.Add(entity.Id, entity);
@@ -49,7 +49,7 @@ namespace AlvoLio.Manager
 
         public FolderEntity GetDefaultFolder()
         {
-            FolderEntity entity = new FolderEntity(long.MaxValue)
+            FolderEntity entity = new FolderEntity(SerializableEntity.DEFAULT_FOLDER_ID)
             {
                 CategoryId = SerializableEntity.DEFAULT_CATEGORY_ID,
                 Name = Languages.Notes,
