@@ -151,14 +151,14 @@ namespace AlvoLio.Storage
         /// <returns></returns>
         public static string GetWorkspace()
         {
-            var folderName = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            var exportsPath = IO.Path.Combine(folderName, NameWorkspace);
+            var documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var workspacePath = IO.Path.Combine(documents, NameWorkspace);
 
-            if (!IO.Directory.Exists(exportsPath))
+            if (!IO.Directory.Exists(workspacePath))
             {
                 try
                 {
-                    var directoryInfo = IO.Directory.CreateDirectory(exportsPath);
+                    var directoryInfo = IO.Directory.CreateDirectory(workspacePath);
                     Logs.Print($"Create directory, path is exists? {directoryInfo.Exists}");
                 }
                 catch (Exception e)
@@ -167,7 +167,7 @@ namespace AlvoLio.Storage
                 }
             }
 
-            return exportsPath;
+            return workspacePath;
         }
 
         /// <summary>
