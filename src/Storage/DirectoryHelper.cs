@@ -120,7 +120,7 @@ namespace AlvoLio.Storage
             var path = IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), NameWorkspace);
             if (IO.Directory.Exists(path))
             {
-                var databasePath = IO.Path.Combine(path, "Database.db");
+                var databasePath = IO.Path.Combine(path, Database.DatabaseHelper.Name);
                 if (IO.File.Exists(databasePath))
                 {
                     var workspace = GetWorkspace();
@@ -135,7 +135,7 @@ namespace AlvoLio.Storage
                     finally
                     {
                         // The old database goes only once the workspace holds a whole copy of it.
-                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, "Database.db"));
+                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, Database.DatabaseHelper.Name));
                         if (copied.Exists && copied.Length == new IO.FileInfo(databasePath).Length)
                         {
                             try { IO.File.Delete(databasePath); } catch { }
