@@ -19,14 +19,14 @@ namespace AlvoLio.Storage
             {
                 foreach (SettingsPropertyValue v in Properties.Settings.Default.PropertyValues)
                 {
-                    object obj = v.PropertyValue;
+                    object value = v.PropertyValue;
                     // Null values are skipped, so only non-null settings are copied.
-                    if (obj != null)
+                    if (value != null)
                     {
                         // Caught per value, so one value the store rejects does not stop the rest.
                         try
                         {
-                            ApplicationData.Current.LocalSettings.Values[v.Name] = obj;
+                            ApplicationData.Current.LocalSettings.Values[v.Name] = value;
                         } catch(Exception e)
                         {
                             Logs.Print(e);
