@@ -48,9 +48,9 @@ namespace AlvoLio.Helper
 
         public static string ComputeHash(string path)
         {
-            using var options = MD5.Create();
+            using var md5 = MD5.Create();
             using var stream = File.OpenRead(path);
-            var bytes = options.ComputeHash(stream);
+            var bytes = md5.ComputeHash(stream);
             return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
         }
 
