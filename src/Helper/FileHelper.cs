@@ -71,7 +71,7 @@ namespace AlvoLio.Helper
 
         public static string FormatSize(double size)
         {
-            if (size > 1073741824) return string.Format("{0} GB", Math.Round(size / 1.073741824E9, 2));
+            if (size > 1073741824) return string.Format("{0} GB", Math.Round(size / 1073741824.0, 2));
             if (size > 1048576) return string.Format("{0} MB", Math.Round(size / 1048576.0, 2));
             return size > 1024 ? string.Format("{0} KB", Math.Round(size / 1024.0, 2)) : string.Format("{0} Bytes", size);
         }
