@@ -174,8 +174,8 @@ namespace AlvoLio.Migration
             var folderEntity = destinationFolderEntity;
             if (folderEntity == null)
             {
-                FolderManager folderMager = FolderManager.GetInstance();
-                folderEntity = folderMager.GetDefaultFolder();
+                FolderManager folderManager = FolderManager.GetInstance();
+                folderEntity = folderManager.GetDefaultFolder();
             }
 
             var noteEntity = new NoteEntity(SerializableEntity.GenerateId())
