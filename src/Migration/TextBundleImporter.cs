@@ -135,11 +135,11 @@ namespace AlvoLio.Migration
 
                 foreach (var name in names)
                 {
-                    var text = Path.Combine(bundle, name);
+                    var textFile = Path.Combine(bundle, name);
                     
-                    if (File.Exists(text))
+                    if (File.Exists(textFile))
                     {
-                        noteEntity.Text = TextGenerator.Get(text);
+                        noteEntity.Text = TextGenerator.Get(textFile);
                     }
                 }
 
@@ -186,11 +186,11 @@ namespace AlvoLio.Migration
             
             foreach (var name in names)
             {
-                var text = Path.Combine(bundle, name);
+                var textFile = Path.Combine(bundle, name);
                 
-                if (File.Exists(text))
+                if (File.Exists(textFile))
                 {
-                    noteEntity.Text = TextGenerator.Get(text);
+                    noteEntity.Text = TextGenerator.Get(textFile);
                 }
             }
             
