@@ -150,9 +150,9 @@ namespace AlvoLio.Compress
                 {
                     zipArchive.CreateEntry(entryName.Insert(entryName.Length, "" + Path.AltDirectorySeparatorChar));
                     // Files are added first, then subdirectories. Each call goes down one level.
-                    foreach (var directory in Directory.GetFiles(path, "*", SearchOption.TopDirectoryOnly).Concat(Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly)).ToArray())
+                    foreach (var child in Directory.GetFiles(path, "*", SearchOption.TopDirectoryOnly).Concat(Directory.GetDirectories(path, "*", SearchOption.TopDirectoryOnly)).ToArray())
                     {
-                        this.Zip(zipArchive, root, directory);
+                        this.Zip(zipArchive, root, child);
                     }
                 }
                 else
