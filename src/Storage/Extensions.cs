@@ -58,9 +58,9 @@ namespace AlvoLio.Storage
                 {
 
                     // X2 yields uppercase two-digit hex, so the text matches the signature lists.
-                    string bit = stream.ReadByte().ToString("X2");
+                    string hex = stream.ReadByte().ToString("X2");
 
-                    bytesIterated.Add(bit);
+                    bytesIterated.Add(hex);
 
                     bool isImage = images.Any(image =>
                     {
