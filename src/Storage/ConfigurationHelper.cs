@@ -22,14 +22,14 @@ namespace AlvoLio.Storage
             // Per-assembly user store, separate from the per-domain store that PreferencesHelper
             // uses.
             using IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForAssembly();
-            string datum;
+            string json;
             if (store.FileExists("config.json"))
             {
                 using (IsolatedStorageFileStream stream = store.OpenFile("config.json", FileMode.Open))
                 {
                     using (StreamReader reader = new StreamReader(stream))
                     {
-                        datum = reader.ReadToEnd();
+                        json = reader.ReadToEnd();
                     }
                 }
             }
