@@ -55,7 +55,7 @@ namespace AlvoLio.Drive
             foreach (NoteEntity noteEntity in notes)
             {
                 token.ThrowIfCancellationRequested();
-                string name = Extensions.Split(noteEntity.Identifier, Extensions.TEXT_PACK);
+                string name = Extensions.AddExtension(noteEntity.Identifier, Extensions.TEXT_PACK);
                 if (!dictionary.TryGetValue(name, out DriveFileItem<T> item))
                 {
                     if (!noteEntity.Deleted)
@@ -144,7 +144,7 @@ namespace AlvoLio.Drive
             notes.AddRange(queryManager.ListTrashed());
             foreach (NoteEntity noteEntity in notes)
             {
-                string name = Extensions.Split(noteEntity.Identifier, Extensions.TEXT_PACK);
+                string name = Extensions.AddExtension(noteEntity.Identifier, Extensions.TEXT_PACK);
                 if (names.Contains(name) && tags.TryGetValue(name, out string tag))
                 {
                     noteEntity.EntityTag = tag;

@@ -62,7 +62,7 @@ namespace AlvoLio.Export
         {
             // Any older export of the same note is deleted first so the zip is made fresh. A
             // failed delete is logged and packing continues.
-            string destination = Path.Combine(DirectoryHelper.GetDirectory(DirectoryHelper.NameExports), Extensions.Split(noteEntity.Identifier, Extensions.TEXT_PACK));
+            string destination = Path.Combine(DirectoryHelper.GetDirectory(DirectoryHelper.NameExports), Extensions.AddExtension(noteEntity.Identifier, Extensions.TEXT_PACK));
 
             if (File.Exists(destination))
             {

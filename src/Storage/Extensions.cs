@@ -82,7 +82,7 @@ namespace AlvoLio.Storage
         /// Adds the dot only when it is missing, so ("a", "md") and ("a", ".md") both give "a.md".
         /// A blank extension returns the name unchanged.
         /// </summary>
-        public static string Split(string name, string extension)
+        public static string AddExtension(string name, string extension)
         {
 
             if (string.IsNullOrWhiteSpace(extension))
