@@ -76,8 +76,8 @@ namespace AlvoLio
             string attachments = noteEntity.Attachments;
             if (!string.IsNullOrWhiteSpace(attachments))
             {
-                string[] array = attachments.Split(char.Parse(Constants.Separator));
-                foreach (string name in array)
+                string[] names = attachments.Split(char.Parse(Constants.Separator));
+                foreach (string name in names)
                 {
                     string attachment = GetAttachment(noteEntity, name);
                     if (File.Exists(attachment))
@@ -98,10 +98,10 @@ namespace AlvoLio
             string attachments = noteEntity.Attachments;
             if (!string.IsNullOrWhiteSpace(attachments))
             {
-                string[] array = attachments.Split(char.Parse(Constants.Separator));
-                if (array != null)
+                string[] names = attachments.Split(char.Parse(Constants.Separator));
+                if (names != null)
                 {
-                    return array.Length;
+                    return names.Length;
                 }
                 return 0;
             }
@@ -117,10 +117,10 @@ namespace AlvoLio
             string attachments = noteEntity.Attachments;
             if (!string.IsNullOrWhiteSpace(attachments))
             {
-                string[] array = attachments.Split(char.Parse(Constants.Separator));
-                if (array.Length != 0)
+                string[] names = attachments.Split(char.Parse(Constants.Separator));
+                if (names.Length != 0)
                 {
-                    string attachment = GetAttachment(noteEntity, array[0]);
+                    string attachment = GetAttachment(noteEntity, names[0]);
                     if (!File.Exists(attachment))
                     {
                         return string.Empty;
@@ -147,8 +147,8 @@ namespace AlvoLio
                     string attachments = item.Attachments;
                     if (!string.IsNullOrWhiteSpace(attachments))
                     {
-                        string[] array = attachments.Split(char.Parse(Constants.Separator));
-                        foreach (string name in array)
+                        string[] names = attachments.Split(char.Parse(Constants.Separator));
+                        foreach (string name in names)
                         {
                             string attachment = GetAttachment(item, name);
                             if (File.Exists(attachment))
