@@ -63,11 +63,11 @@ namespace AlvoLio.Migration
                                     {
                                         if (!source.StartsWith("ftp", StringComparison.OrdinalIgnoreCase))
                                         {
-                                            var name = Path.Combine(Path.GetDirectoryName(path), source);
+                                            var file = Path.Combine(Path.GetDirectoryName(path), source);
                                             
-                                            if (File.Exists(name))
+                                            if (File.Exists(file))
                                             {
-                                                var dest = AttachmentHelper.CopyToAssets(name, noteEntity);
+                                                var dest = AttachmentHelper.CopyToAssets(file, noteEntity);
                                                 AttachmentHelper.PrependAttachment(noteEntity, dest);
 
                                                 try
