@@ -193,8 +193,8 @@ namespace AlvoLio.Storage
             var files = IO.Directory.GetFiles(workspace, "*", IO.SearchOption.AllDirectories);
             var directories = IO.Directory.GetDirectories(workspace, "*", IO.SearchOption.AllDirectories);
 
-            var array = files.Concat(directories).ToArray();
-            foreach (var item in array)
+            var entries = files.Concat(directories).ToArray();
+            foreach (var item in entries)
             {
                 var target = IO.Path.Combine(destination, item.Replace(workspace, string.Empty).TrimStart(IO.Path.DirectorySeparatorChar));
                 var attribute = IO.File.GetAttributes(item);
