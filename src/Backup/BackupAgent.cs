@@ -38,7 +38,7 @@ namespace AlvoLio.Backup
                     // This changes the in-memory entity that Generate then reads.
                     if (!fm.Contains(folderId))
                     {
-                        entity.FolderId = long.MaxValue;
+                        entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                     }
 
                     string path = TextBundleWrapper.Generate(entity);
@@ -46,8 +46,8 @@ namespace AlvoLio.Backup
                     list.Add(path);
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
 
@@ -74,7 +74,7 @@ namespace AlvoLio.Backup
                             long folderId = entity.FolderId;
                             if (!fm.Contains(folderId))
                             {
-                                entity.FolderId = long.MaxValue;
+                                entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                             }
 
                             string path = TextBundleWrapper.Generate(entity);
@@ -84,8 +84,8 @@ namespace AlvoLio.Backup
                     }
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
 
@@ -107,7 +107,7 @@ namespace AlvoLio.Backup
                     long folderId = entity.FolderId;
                     if (!fm.Contains(folderId))
                     {
-                        entity.FolderId = long.MaxValue;
+                        entity.FolderId = SerializableEntity.DEFAULT_FOLDER_ID;
                     }
 
                     string path = TextBundleWrapper.Generate(entity);
@@ -115,8 +115,8 @@ namespace AlvoLio.Backup
                     list.Add(path);
                 }
 
-                ShapeZip sz = new ShapeZip();
-                sz.Backup(list, destination);
+                ShapeZip zip = new ShapeZip();
+                zip.Backup(list, destination);
             }
         }
     }

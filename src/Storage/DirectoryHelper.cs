@@ -120,7 +120,7 @@ namespace AlvoLio.Storage
             var path = IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), NameWorkspace);
             if (IO.Directory.Exists(path))
             {
-                var databasePath = IO.Path.Combine(path, "Database.db");
+                var databasePath = IO.Path.Combine(path, Database.DatabaseHelper.Name);
                 if (IO.File.Exists(databasePath))
                 {
                     var workspace = GetWorkspace();
@@ -135,7 +135,7 @@ namespace AlvoLio.Storage
                     finally
                     {
                         // The old database goes only once the workspace holds a whole copy of it.
-                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, "Database.db"));
+                        var copied = new IO.FileInfo(IO.Path.Combine(workspace, Database.DatabaseHelper.Name));
                         if (copied.Exists && copied.Length == new IO.FileInfo(databasePath).Length)
                         {
                             try { IO.File.Delete(databasePath); } catch { }
@@ -151,14 +151,14 @@ namespace AlvoLio.Storage
         /// <returns></returns>
         public static string GetWorkspace()
         {
-            var folderName = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            var exportsPath = IO.Path.Combine(folderName, NameWorkspace);
+            var documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            var workspacePath = IO.Path.Combine(documents, NameWorkspace);
 
-            if (!IO.Directory.Exists(exportsPath))
+            if (!IO.Directory.Exists(workspacePath))
             {
                 try
                 {
-                    var directoryInfo = IO.Directory.CreateDirectory(exportsPath);
+                    var directoryInfo = IO.Directory.CreateDirectory(workspacePath);
                     Logs.Print($"Create directory, path is exists? {directoryInfo.Exists}");
                 }
                 catch (Exception e)
@@ -167,7 +167,7 @@ namespace AlvoLio.Storage
                 }
             }
 
-            return exportsPath;
+            return workspacePath;
         }
 
         /// <summary>
@@ -193,8 +193,8 @@ namespace AlvoLio.Storage
             var files = IO.Directory.GetFiles(workspace, "*", IO.SearchOption.AllDirectories);
             var directories = IO.Directory.GetDirectories(workspace, "*", IO.SearchOption.AllDirectories);
 
-            var array = files.Concat(directories).ToArray();
-            foreach (var item in array)
+            var entries = files.Concat(directories).ToArray();
+            foreach (var item in entries)
             {
                 var target = IO.Path.Combine(destination, item.Replace(workspace, string.Empty).TrimStart(IO.Path.DirectorySeparatorChar));
                 var attribute = IO.File.GetAttributes(item);

@@ -58,9 +58,9 @@ namespace AlvoLio.Storage
                 {
 
                     // X2 yields uppercase two-digit hex, so the text matches the signature lists.
-                    string bit = stream.ReadByte().ToString("X2");
+                    string hex = stream.ReadByte().ToString("X2");
 
-                    bytesIterated.Add(bit);
+                    bytesIterated.Add(hex);
 
                     bool isImage = images.Any(image =>
                     {
@@ -82,7 +82,7 @@ namespace AlvoLio.Storage
         /// Adds the dot only when it is missing, so ("a", "md") and ("a", ".md") both give "a.md".
         /// A blank extension returns the name unchanged.
         /// </summary>
-        public static string Split(string name, string extension)
+        public static string AddExtension(string name, string extension)
         {
 
             if (string.IsNullOrWhiteSpace(extension))
