@@ -12,12 +12,12 @@ using AlvoLio.Helper;
 
 namespace AlvoLio.Windows
 {
-    public partial class GoogleDriveFilesWindow : Window
+    public partial class OneDriveWindow : Window
     {
         private readonly object lockObject = new object();
         private readonly ObservableCollection<DriveFileItem<DriveItem>> driveFileCollection = new ObservableCollection<DriveFileItem<DriveItem>>();
 
-        public GoogleDriveFilesWindow()
+        public OneDriveWindow()
         {
             InitializeComponent();
             WindowHelper.ApplyStyle(this);
