@@ -32,7 +32,7 @@ namespace AlvoLio.Tray
         /// At most one handler is kept, see ResetHandler. When one is set, new notes go to it and
         /// no editor window opens.
         /// </summary>
-        public event NoteEventHandler CreateQuiteNote;
+        public event NoteEventHandler CreateQuickNote;
         #endregion Event Handler Region
         #region Field Region
         private WinForms.NotifyIcon notifyIcon;
@@ -91,7 +91,7 @@ namespace AlvoLio.Tray
             };
             NoteManager.GetInstance().Add(noteEntity);
 
-            if (CreateQuiteNote == null)
+            if (CreateQuickNote == null)
             {
                 EditorWindow editorWindow = new EditorWindow(NoteViewModel.Obtain(noteEntity))
                 {
@@ -103,7 +103,7 @@ namespace AlvoLio.Tray
             {
                 try
                 {
-                    CreateQuiteNote.Invoke(NoteViewModel.Obtain(noteEntity));
+                    CreateQuickNote.Invoke(NoteViewModel.Obtain(noteEntity));
                 }
                 catch (Exception ex)
                 {
@@ -117,11 +117,11 @@ namespace AlvoLio.Tray
         /// </summary>
         public void ResetHandler(NoteEventHandler handler)
         {
-            if (CreateQuiteNote != null)
+            if (CreateQuickNote != null)
             {
-                CreateQuiteNote.GetInvocationList().ToList().ForEach(eventHandler => CreateQuiteNote -= eventHandler as NoteEventHandler);
+                CreateQuickNote.GetInvocationList().ToList().ForEach(eventHandler => CreateQuickNote -= eventHandler as NoteEventHandler);
             }
-            CreateQuiteNote += handler;
+            CreateQuickNote += handler;
         }
         /// <summary>
         /// NotifyIcon has no public method to open its menu, so the private one is called through
