@@ -65,12 +65,12 @@ namespace AlvoLio
         {
             string fontFamily = Settings.Default.FontFamily;
             // An empty setting falls back to the system caption font.
-            FontFamily fontFamily2 = (string.IsNullOrEmpty(fontFamily) ? SystemFonts.CaptionFontFamily : new FontFamily(fontFamily));
+            FontFamily family = (string.IsNullOrEmpty(fontFamily) ? SystemFonts.CaptionFontFamily : new FontFamily(fontFamily));
             // OverrideMetadata may run only once per type per domain, so this method must not be
             // called a second time in the same process.
-            TextElement.FontFamilyProperty.OverrideMetadata(typeof(TextElement), new FrameworkPropertyMetadata(fontFamily2));
-            TextBlock.FontFamilyProperty.OverrideMetadata(typeof(TextBlock), new FrameworkPropertyMetadata(fontFamily2));
-            Control.FontFamilyProperty.OverrideMetadata(typeof(TextBoxBase), new FrameworkPropertyMetadata(fontFamily2));
+            TextElement.FontFamilyProperty.OverrideMetadata(typeof(TextElement), new FrameworkPropertyMetadata(family));
+            TextBlock.FontFamilyProperty.OverrideMetadata(typeof(TextBlock), new FrameworkPropertyMetadata(family));
+            Control.FontFamilyProperty.OverrideMetadata(typeof(TextBoxBase), new FrameworkPropertyMetadata(family));
             double fontSize = Settings.Default.FontSize;
             // Zero or a negative size keeps the WPF defaults.
             if (fontSize > 0.0)
@@ -199,10 +199,10 @@ namespace AlvoLio
             // exits before any window or tray setup.
             if (!mutex.WaitOne(TimeSpan.Zero, exitContext: true))
             {
-                string[] array = args.Args;
-                if (array != null && array.Length != 0)
+                string[] arguments = args.Args;
+                if (arguments != null && arguments.Length != 0)
                 {
-                    PipeMessenger.Send(array);
+                    PipeMessenger.Send(arguments);
                 }
                 else
                 {
@@ -231,19 +231,18 @@ namespace AlvoLio
             TrayHelper trayHelper = TrayHelper.GetInstance();
             trayHelper.Initialize();
             trayHelper.Show();
-            string[] args2 = args.Args;
+            string[] paths = args.Args;
             // When files are passed in, only notes open and StartupUri stays unset, so no main
             // window appears.
-            if (args2 != null && args2.Length != 0)
+            if (paths != null && paths.Length != 0)
             {
-                string[] array2 = args2;
-                foreach (string text in array2)
+                foreach (string path in paths)
                 {
-                    if (File.Exists(text))
+                    if (File.Exists(path))
                     {
                         // Files are decoded off the UI thread, and the note is created back on the
                         // dispatcher. A faulted read skips that file silently.
-                        _ = Task.Run(() => TextGenerator.GetWithCharsetDetector(text)).ContinueWith(delegate (Task<string> task)
+                        _ = Task.Run(() => TextGenerator.GetWithCharsetDetector(path)).ContinueWith(delegate (Task<string> task)
                         {
                             Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)delegate
                             {
@@ -251,7 +250,7 @@ namespace AlvoLio
                             });
                         }, TaskContinuationOptions.AttachedToParent | TaskContinuationOptions.NotOnFaulted | TaskContinuationOptions.NotOnCanceled);
                     }
-                    else if (text.Equals(Languages.CreateQuickNote, StringComparison.OrdinalIgnoreCase))
+                    else if (path.Equals(Languages.CreateQuickNote, StringComparison.OrdinalIgnoreCase))
                     {
                         Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)delegate
                         {
