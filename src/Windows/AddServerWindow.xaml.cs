@@ -17,35 +17,35 @@ namespace AlvoLio.Windows
 
         private void ButtonAdd_Click(object sender, RoutedEventArgs args)
         {
-            var Url      = TextBoxUrl.Text;
-            var Account  = TextBoxAccount.Text;
-            var Password = TextBoxPassword.Text;
+            var url      = TextBoxUrl.Text;
+            var account  = TextBoxAccount.Text;
+            var password = TextBoxPassword.Text;
 
             // A blank or whitespace-only field makes the click do nothing. Otherwise the button is
             // disabled first, so a repeated click or Enter cannot add the server twice. Values are
             // stored untrimmed.
-            if ((Url != null && Url.Trim() != "") && (Account != null && Account.Trim() != "") && (Password != null && Password.Trim() != ""))
+            if ((url != null && url.Trim() != "") && (account != null && account.Trim() != "") && (password != null && password.Trim() != ""))
             {
                 (sender as FrameworkElement).IsEnabled = false;
 
                 // A slash is appended only when missing: "host/dav" becomes "host/dav/".
-                if (!Url.EndsWith("/"))
+                if (!url.EndsWith("/"))
                 {
-                    Url += "/";
+                    url += "/";
                 }
 
-                DriveEntity DriveEntity = new DriveEntity()
+                DriveEntity driveEntity = new DriveEntity()
                 {
                     Id          = SerializableEntity.GenerateId(),
-                    Url         = Url,
-                    Account     = Account,
-                    Password    = Password,
+                    Url         = url,
+                    Account     = account,
+                    Password    = password,
                     Name        = string.Empty,
                     Enabled     = false,
                     Deletable   = true
                 };
 
-                DriveManager.GetInstance().Add(DriveEntity);
+                DriveManager.GetInstance().Add(driveEntity);
 
                 Close();
             }
