@@ -26,8 +26,8 @@ namespace AlvoLio.Windows
             WindowHelper.ApplyStyle(this);
 
             // Copies the fixed palette into a bindable collection for the colour popup.
-            foreach (string x in colors) { 
-                colorCollection.Add(x);
+            foreach (string item in colors) { 
+                colorCollection.Add(item);
             }
         }
 

@@ -45,8 +45,7 @@ public partial class EditCategoryWindow : Window
 	{
 		InitializeComponent();
 		Helper.WindowHelper.ApplyStyle(this);
-		string[] array = colors;
-		foreach (string item in array)
+		foreach (string item in colors)
 		{
 			colorCollection.Add(item);
 		}
