@@ -28,16 +28,15 @@ public partial class SynchronizationTaskWindow : Window
 		{
 			Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
 			{
-				int num = 0;
-				foreach (SynchronizationTaskViewModel item2 in itemCollection)
+				int failed = 0;
+				foreach (SynchronizationTaskViewModel item in itemCollection)
 				{
-					Drive.SynchronizationTask synchronizationTask = item2.SynchronizationTask;
-					if (Drive.SynchronizationTask.STATE_FAILED == synchronizationTask.State)
+					if (Drive.SynchronizationTask.STATE_FAILED == item.SynchronizationTask.State)
 					{
-						num++;
+						failed++;
 					}
 				}
-				if (num > 0)
+				if (failed > 0)
 				{
 					ButtonRetry.Visibility = Visibility.Visible;
 					ListViewTasks.Items.Refresh();
