@@ -97,7 +97,7 @@ public partial class SynchronizationWindow : Window
 		driveModelCollection.Add(Model.DriveViewModel.Obtain(new AlvoLio.Entity.DriveEntity
 		{
 			Id = AlvoLio.Entity.SerializableEntity.GenerateId(),
-			Type = 1,
+			Type = AlvoLio.Entity.SerializableEntity.DRIVE_TYPE_GOOGLE_DRIVE,
 			Url = Common.Constants.GoogleDrive,
 			Icon = "GoogleDrive.svg",
 			Deletable = false
@@ -105,7 +105,7 @@ public partial class SynchronizationWindow : Window
 		driveModelCollection.Add(Model.DriveViewModel.Obtain(new AlvoLio.Entity.DriveEntity
 		{
 			Id = AlvoLio.Entity.SerializableEntity.GenerateId(),
-			Type = 2,
+			Type = AlvoLio.Entity.SerializableEntity.DRIVE_TYPE_DROPBOX,
 			Url = Common.Constants.Dropbox,
 			Icon = "Dropbox.svg",
 			Deletable = false
@@ -113,14 +113,14 @@ public partial class SynchronizationWindow : Window
 		driveModelCollection.Add(Model.DriveViewModel.Obtain(new AlvoLio.Entity.DriveEntity
 		{
 			Id = AlvoLio.Entity.SerializableEntity.GenerateId(),
-			Type = 3,
+			Type = AlvoLio.Entity.SerializableEntity.DRIVE_TYPE_ONEDRIVE,
 			Url = Common.Constants.OneDrive,
 			Icon = "OneDrive.svg",
 			Deletable = false
 		}));
 		foreach (AlvoLio.Entity.DriveEntity drive in Manager.DriveManager.GetInstance().List())
 		{
-			drive.Type = 0;
+			drive.Type = AlvoLio.Entity.SerializableEntity.DRIVE_TYPE_WEBDAV;
 			drive.Icon = "Server.svg";
 			driveModelCollection.Add(Model.DriveViewModel.Obtain(drive));
 		}
