@@ -131,9 +131,9 @@ namespace AlvoLio.Windows
             // after the user confirms.
             MessageWindow confirmWindow = new MessageWindow
             {
-                Message = $"{Languages.NeedRestartNow}"
+                Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
             bool? nullable = confirmWindow.ShowDialog();
             if (!nullable.HasValue || !nullable.Value)
                 return;
@@ -193,9 +193,9 @@ namespace AlvoLio.Windows
             Settings.Default.WindowLayoutStyle = layoutStyle;
             MessageWindow confirmWindow = new MessageWindow
             {
-                Message = $"{Languages.NeedRestartNow}"
+                Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
             bool? nullable = confirmWindow.ShowDialog();
             if (!nullable.HasValue || !nullable.Value)
                 return;
@@ -216,15 +216,14 @@ namespace AlvoLio.Windows
                 {
                     Owner = GetWindow(sender as DependencyObject)
                 };
-                window.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
+                window.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
                 // Syncs the toggle from the stored password when the dialog closes. If no
                 // non-blank password was set, for example on cancel, the toggle falls back to
                 // unchecked.
-                window.Closed += (EventHandler) ((d, e) =>
+                window.Closed += (eventSender, eventArgs) =>
                 {
-                    string password = Settings.Default.Password;
-                    toggleButton.IsChecked = new bool?(!string.IsNullOrWhiteSpace(password));
-                });
+                    toggleButton.IsChecked = !string.IsNullOrWhiteSpace(Settings.Default.Password);
+                };
                 window.ShowDialog();
             }
             else
