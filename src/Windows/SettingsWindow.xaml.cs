@@ -134,8 +134,8 @@ namespace AlvoLio.Windows
                 Message = Languages.NeedRestartNow
             };
             confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
-            bool? nullable = confirmWindow.ShowDialog();
-            if (!nullable.HasValue || !nullable.Value)
+            bool? confirmed = confirmWindow.ShowDialog();
+            if (!confirmed.HasValue || !confirmed.Value)
                 return;
             // Only the fixed enum names parse. The system-default item fails TryParse and falls to
             // the installed UI culture below.
@@ -196,8 +196,8 @@ namespace AlvoLio.Windows
                 Message = Languages.NeedRestartNow
             };
             confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
-            bool? nullable = confirmWindow.ShowDialog();
-            if (!nullable.HasValue || !nullable.Value)
+            bool? confirmed = confirmWindow.ShowDialog();
+            if (!confirmed.HasValue || !confirmed.Value)
                 return;
             Settings.Default.Save();
         }
@@ -258,14 +258,14 @@ namespace AlvoLio.Windows
             // other main window type makes the click do nothing.
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.BackupNotes();
+                case MainListWindow listWindow:
+                    listWindow.BackupNotes();
                     break;
-                case MainGridWindow current2:
-                    current2.BackupNotes();
+                case MainGridWindow gridWindow:
+                    gridWindow.BackupNotes();
                     break;
-                case MainMenuWindow current3:
-                    current3.BackupNotes();
+                case MainMenuWindow menuWindow:
+                    menuWindow.BackupNotes();
                     break;
             }
         }
@@ -274,14 +274,14 @@ namespace AlvoLio.Windows
         {
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.RestoreBackup();
+                case MainListWindow listWindow:
+                    listWindow.RestoreBackup();
                     break;
-                case MainGridWindow current2:
-                    current2.RestoreBackup();
+                case MainGridWindow gridWindow:
+                    gridWindow.RestoreBackup();
                     break;
-                case MainMenuWindow current3:
-                    current3.RestoreBackup();
+                case MainMenuWindow menuWindow:
+                    menuWindow.RestoreBackup();
                     break;
             }
         }
@@ -318,14 +318,14 @@ namespace AlvoLio.Windows
             // Reaches into the ListView template and expects a Decorator whose first child is the
             // ScrollViewer. If the template changes shape, the wheel falls through to normal
             // handling.
-            if (!(System.Windows.Media.VisualTreeHelper.GetChild(sender as System.Windows.Controls.ListView, 0) is Decorator visualChild) || !(System.Windows.Media.VisualTreeHelper.GetChild(visualChild, 0) is ScrollViewer child))
+            if (!(System.Windows.Media.VisualTreeHelper.GetChild(sender as System.Windows.Controls.ListView, 0) is Decorator decorator) || !(System.Windows.Media.VisualTreeHelper.GetChild(decorator, 0) is ScrollViewer scrollViewer))
                 return;
             // Turns the vertical wheel into horizontal line steps: a positive Delta scrolls left,
             // zero or negative scrolls right.
             if (args.Delta > 0)
-                child.LineLeft();
+                scrollViewer.LineLeft();
             else
-                child.LineRight();
+                scrollViewer.LineRight();
             // Marks the event handled so the outer ScrollViewer does not also scroll the page.
             args.Handled = true;
         }
@@ -346,14 +346,14 @@ namespace AlvoLio.Windows
         {
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.ExportWorkspace();
+                case MainListWindow listWindow:
+                    listWindow.ExportWorkspace();
                     break;
-                case MainGridWindow current2:
-                    current2.ExportWorkspace();
+                case MainGridWindow gridWindow:
+                    gridWindow.ExportWorkspace();
                     break;
-                case MainMenuWindow current3:
-                    current3.ExportWorkspace();
+                case MainMenuWindow menuWindow:
+                    menuWindow.ExportWorkspace();
                     break;
             }
         }
