@@ -107,8 +107,7 @@ namespace AlvoLio.Windows
 
         private void Load(List<NoteEntity> list, bool showDate)
         {
-            this.RichTextBoxContent.Padding = new Thickness(Convert.ToDouble(16),
-                Convert.ToDouble(showDate ? 0 : 24), Convert.ToDouble(16), Convert.ToDouble(24));
+            this.RichTextBoxContent.Padding = new Thickness(16, showDate ? 0 : 24, 16, 24);
             MarkdownParser parser = new MarkdownParser() {TagEnabled = true};
             foreach (NoteEntity entity in list)
             {
@@ -406,18 +405,18 @@ namespace AlvoLio.Windows
 
         private void SetDateSeparatorVisibility(Block block, Visibility visibility)
         {
-            if (block is Section)
+            if (block is Section section)
             {
-                foreach (Block child in ((Section)block).Blocks)
+                foreach (Block child in section.Blocks)
                 {
                     this.SetDateSeparatorVisibility(child, visibility);
                 }
             }
-            else if (block is BlockUIContainer && 
-                     object.Equals("DateSeparator", ((BlockUIContainer) block).Tag))
+            else if (block is BlockUIContainer container && 
+                     object.Equals("DateSeparator", container.Tag))
             {
-                ((BlockUIContainer) block).Child.Visibility = visibility;
-                ((BlockUIContainer) block).Child.Opacity = visibility == Visibility.Visible ? 1 : 0;
+                container.Child.Visibility = visibility;
+                container.Child.Opacity = visibility == Visibility.Visible ? 1 : 0;
             }
         }
 
@@ -479,11 +478,11 @@ namespace AlvoLio.Windows
         private void ComboBoxFontSize_SelectionChanged(object sender, SelectionChangedEventArgs args)
         {
             if (this.ComboBoxFontSize.SelectedItem is ComboBoxItem comboBoxItem &&
-                comboBoxItem.Content is string)
+                comboBoxItem.Content is string content)
             {
                 try
                 {
-                    RichTextBoxContent.FontSize = double.Parse((string) comboBoxItem.Content, NumberStyles.Float);
+                    RichTextBoxContent.FontSize = double.Parse(content, NumberStyles.Float);
                     Settings.Default.PrintPreviewFontSize = RichTextBoxContent.FontSize;
                 }
                 catch (Exception e)
@@ -496,9 +495,9 @@ namespace AlvoLio.Windows
         private void ComboBoxTextAlignment_SelectionChanged(object sender, SelectionChangedEventArgs args)
         {
             if (this.ComboBoxTextAlignment.SelectedItem is ComboBoxItem comboBoxItem &&
-                comboBoxItem.Content is string)
+                comboBoxItem.Content is string content)
             {
-                if (Enum.Parse(typeof(TextAlignment), (string) comboBoxItem.Content, true) is TextAlignment alignment)
+                if (Enum.Parse(typeof(TextAlignment), content, true) is TextAlignment alignment)
                 {
                     RichTextBoxContent.Document.TextAlignment = alignment;
                     Settings.Default.PrintPreviewTextAlignment = 
