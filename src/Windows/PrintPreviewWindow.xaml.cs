@@ -195,8 +195,8 @@ namespace AlvoLio.Windows
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
             {
                 using var queue = LocalPrintServer.GetDefaultPrintQueue();
-                var ticket = queue.GetPrintCapabilities();
-                foreach (PageMediaSize size in ticket.PageMediaSizeCapability)
+                var capabilities = queue.GetPrintCapabilities();
+                foreach (PageMediaSize size in capabilities.PageMediaSizeCapability)
                 {
                     if (size.PageMediaSizeName.HasValue)
                     {
@@ -442,9 +442,9 @@ namespace AlvoLio.Windows
 
         private void ComboBoxPaper_SelectionChanged(object sender, SelectionChangedEventArgs args)
         {
-            var obj = this.ComboBoxPaper.SelectedItem;
+            var selectedItem = this.ComboBoxPaper.SelectedItem;
 
-            if (obj is PageMediaSizeName mediaSizeName)
+            if (selectedItem is PageMediaSizeName mediaSizeName)
             {
                 this.printDialog.PrintTicket.PageMediaSize = new PageMediaSize(mediaSizeName);
                 this.printDialog.PrintTicket.PageOrientation = PageOrientation.Portrait;
@@ -454,9 +454,7 @@ namespace AlvoLio.Windows
                 return;
             }
 
-            obj = this.ComboBoxPaper.SelectedItem;
-
-            if (obj is PaperKind paperKind)
+            if (selectedItem is PaperKind paperKind)
             {
                 this.printDialog.PrintTicket.PageMediaSize = new PageMediaSize(paperKind.ToPageMediaSizeName());
                 this.printDialog.PrintTicket.PageOrientation = PageOrientation.Portrait;
