@@ -113,8 +113,8 @@ namespace AlvoLio.Windows
                 {
                     args.CancelCommand();
                     MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(text));
-                    TextRange tr = new TextRange(RichTextBoxContent.Selection.Start, RichTextBoxContent.Selection.End);
-                    tr.Load(memoryStream, DataFormats.Text);
+                    TextRange selection = new TextRange(RichTextBoxContent.Selection.Start, RichTextBoxContent.Selection.End);
+                    selection.Load(memoryStream, DataFormats.Text);
                 }
             }
         }
@@ -232,8 +232,8 @@ namespace AlvoLio.Windows
             if (!String.IsNullOrWhiteSpace(text))
             {
                 MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(text));
-                TextRange tr = new TextRange(RichTextBoxContent.Selection.Start, RichTextBoxContent.Selection.End);
-                tr.Load(memoryStream, DataFormats.Text);
+                TextRange selection = new TextRange(RichTextBoxContent.Selection.Start, RichTextBoxContent.Selection.End);
+                selection.Load(memoryStream, DataFormats.Text);
             }
         }
 
@@ -244,7 +244,6 @@ namespace AlvoLio.Windows
         /// </summary>
         private void ButtonSave_Click(object sender, RoutedEventArgs args)
         {
-            var noteModel = selectedNoteModel;
             var flowDocument = RichTextBoxContent.Document;
             TextRange textRange = new TextRange(flowDocument.ContentStart, flowDocument.ContentEnd);
 
@@ -252,7 +251,7 @@ namespace AlvoLio.Windows
             {
                 try
                 {
-                    var noteEntity = noteModel.NoteEntity;
+                    var noteEntity = selectedNoteModel.NoteEntity;
                     var noteAccessor = new NoteAccessor();
 
                     noteEntity.EditedDevice = DeviceHelper.GetMachineName();
