@@ -10,11 +10,11 @@ namespace AlvoLio.Assets {
         public static string GetAsText(string name) {
 
             // Example: name "help.txt" gives the resource name "<assembly name>.Assets.help.txt".
-            var pathName = Assembly.GetExecutingAssembly().GetName().Name + ".Assets." + name;
+            var resourceName = Assembly.GetExecutingAssembly().GetName().Name + ".Assets." + name;
 
             try {
                 // Assuming embedding as "Resource"
-                using (var stream = Assembly.GetCallingAssembly().GetManifestResourceStream(pathName)) {
+                using (var stream = Assembly.GetCallingAssembly().GetManifestResourceStream(resourceName)) {
                     // Encoding is taken from a byte order mark when one is present.
                     var reader = new StreamReader(stream, true);
 
