@@ -66,10 +66,10 @@ namespace AlvoLio.Windows
         {
             // The template binds Tag to the whole item, so this recovers the view model rather
             // than the string.
-            if ((sender as Button).Tag is SymbolEmojiViewModel itemTag)
+            if ((sender as Button).Tag is SymbolEmojiViewModel emojiModel)
             {
                 // With no subscribers, a click does nothing. Handlers run on the UI thread.
-                EmojiEventHandler?.Invoke(itemTag);
+                EmojiEventHandler?.Invoke(emojiModel);
             }
         }
     }
