@@ -460,7 +460,7 @@ namespace AlvoLio.Controls
                 Owner = Window.GetWindow(this)
             };
 
-            window.EmojiEventHandler += emojiModel => InsertText(emojiModel.Content);
+            window.ChooseEmoji += emojiModel => InsertText(emojiModel.Content);
             window.ShowDialog();
         }
 

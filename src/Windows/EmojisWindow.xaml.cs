@@ -12,7 +12,7 @@ namespace AlvoLio.Windows
 {
     public partial class EmojisWindow : Window
     {
-        public event SymbolEmojiEventHandler EmojiEventHandler;
+        public event SymbolEmojiEventHandler ChooseEmoji;
 
         /// <summary>
         /// The XAML binds ItemsSource to this property by RelativeSource. It returns the same
@@ -69,7 +69,7 @@ namespace AlvoLio.Windows
             if ((sender as Button).Tag is SymbolEmojiViewModel emojiModel)
             {
                 // With no subscribers, a click does nothing. Handlers run on the UI thread.
-                EmojiEventHandler?.Invoke(emojiModel);
+                ChooseEmoji?.Invoke(emojiModel);
             }
         }
     }
