@@ -131,11 +131,11 @@ namespace AlvoLio.Windows
             // after the user confirms.
             MessageWindow confirmWindow = new MessageWindow
             {
-                Message = $"{Languages.NeedRestartNow}"
+                Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
-            bool? nullable = confirmWindow.ShowDialog();
-            if (!nullable.HasValue || !nullable.Value)
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+            bool? confirmed = confirmWindow.ShowDialog();
+            if (!confirmed.HasValue || !confirmed.Value)
                 return;
             // Only the fixed enum names parse. The system-default item fails TryParse and falls to
             // the installed UI culture below.
@@ -193,11 +193,11 @@ namespace AlvoLio.Windows
             Settings.Default.WindowLayoutStyle = layoutStyle;
             MessageWindow confirmWindow = new MessageWindow
             {
-                Message = $"{Languages.NeedRestartNow}"
+                Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
-            bool? nullable = confirmWindow.ShowDialog();
-            if (!nullable.HasValue || !nullable.Value)
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+            bool? confirmed = confirmWindow.ShowDialog();
+            if (!confirmed.HasValue || !confirmed.Value)
                 return;
             Settings.Default.Save();
         }
@@ -216,15 +216,14 @@ namespace AlvoLio.Windows
                 {
                     Owner = GetWindow(sender as DependencyObject)
                 };
-                window.Loaded += (RoutedEventHandler) ((eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP));
+                window.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
                 // Syncs the toggle from the stored password when the dialog closes. If no
                 // non-blank password was set, for example on cancel, the toggle falls back to
                 // unchecked.
-                window.Closed += (EventHandler) ((d, e) =>
+                window.Closed += (eventSender, eventArgs) =>
                 {
-                    string password = Settings.Default.Password;
-                    toggleButton.IsChecked = new bool?(!string.IsNullOrWhiteSpace(password));
-                });
+                    toggleButton.IsChecked = !string.IsNullOrWhiteSpace(Settings.Default.Password);
+                };
                 window.ShowDialog();
             }
             else
@@ -259,14 +258,14 @@ namespace AlvoLio.Windows
             // other main window type makes the click do nothing.
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.BackupNotes();
+                case MainListWindow listWindow:
+                    listWindow.BackupNotes();
                     break;
-                case MainGridWindow current2:
-                    current2.BackupNotes();
+                case MainGridWindow gridWindow:
+                    gridWindow.BackupNotes();
                     break;
-                case MainMenuWindow current3:
-                    current3.BackupNotes();
+                case MainMenuWindow menuWindow:
+                    menuWindow.BackupNotes();
                     break;
             }
         }
@@ -275,14 +274,14 @@ namespace AlvoLio.Windows
         {
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.RestoreBackup();
+                case MainListWindow listWindow:
+                    listWindow.RestoreBackup();
                     break;
-                case MainGridWindow current2:
-                    current2.RestoreBackup();
+                case MainGridWindow gridWindow:
+                    gridWindow.RestoreBackup();
                     break;
-                case MainMenuWindow current3:
-                    current3.RestoreBackup();
+                case MainMenuWindow menuWindow:
+                    menuWindow.RestoreBackup();
                     break;
             }
         }
@@ -319,14 +318,14 @@ namespace AlvoLio.Windows
             // Reaches into the ListView template and expects a Decorator whose first child is the
             // ScrollViewer. If the template changes shape, the wheel falls through to normal
             // handling.
-            if (!(System.Windows.Media.VisualTreeHelper.GetChild(sender as System.Windows.Controls.ListView, 0) is Decorator visualChild) || !(System.Windows.Media.VisualTreeHelper.GetChild(visualChild, 0) is ScrollViewer child))
+            if (!(System.Windows.Media.VisualTreeHelper.GetChild(sender as System.Windows.Controls.ListView, 0) is Decorator decorator) || !(System.Windows.Media.VisualTreeHelper.GetChild(decorator, 0) is ScrollViewer scrollViewer))
                 return;
             // Turns the vertical wheel into horizontal line steps: a positive Delta scrolls left,
             // zero or negative scrolls right.
             if (args.Delta > 0)
-                child.LineLeft();
+                scrollViewer.LineLeft();
             else
-                child.LineRight();
+                scrollViewer.LineRight();
             // Marks the event handled so the outer ScrollViewer does not also scroll the page.
             args.Handled = true;
         }
@@ -347,14 +346,14 @@ namespace AlvoLio.Windows
         {
             switch (Application.Current.MainWindow)
             {
-                case MainListWindow current1:
-                    current1.ExportWorkspace();
+                case MainListWindow listWindow:
+                    listWindow.ExportWorkspace();
                     break;
-                case MainGridWindow current2:
-                    current2.ExportWorkspace();
+                case MainGridWindow gridWindow:
+                    gridWindow.ExportWorkspace();
                     break;
-                case MainMenuWindow current3:
-                    current3.ExportWorkspace();
+                case MainMenuWindow menuWindow:
+                    menuWindow.ExportWorkspace();
                     break;
             }
         }
