@@ -283,7 +283,7 @@ namespace AlvoLio.Controls
             // The window is placed on Loaded because its size is only known once it is laid out.
             window.Loaded += (eventSender, eventArgs) =>
             {
-                WindowPlacementHelper.UpdateLoaction(window, element, location);
+                WindowPlacementHelper.UpdateLocation(window, element, location);
             };
             if (window.ShowDialog() ?? false)
             {
@@ -326,7 +326,7 @@ namespace AlvoLio.Controls
             };
             window.Loaded += (eventSender, eventArgs) =>
             {
-                WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
             };
             window.ShowDialog();
         }
@@ -499,7 +499,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 window.ShowDialog();
             }
@@ -534,7 +534,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 window.ShowDialog();
             }
@@ -579,7 +579,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, button, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 // The database row is deleted only if the user confirmed and the model was
                 // actually in the collection, so a second delete of the same model does nothing.
@@ -655,7 +655,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 window.ShowDialog();
             }
@@ -706,7 +706,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 window.ShowDialog();
             }
@@ -769,7 +769,7 @@ namespace AlvoLio.Controls
                 };
                 window.Loaded += (eventSender, eventArgs) =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                    WindowPlacementHelper.UpdateLocation(window, selectedViewItem, AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                 };
                 // Same rule as category delete: the database is changed only after confirmation
                 // and a successful removal from the list.

@@ -16,7 +16,7 @@ namespace AlvoLio.Helper
         /// <param name="window">The window.</param>
         /// <param name="element">The element.</param>
         /// <param name="location">The location.</param>
-        public static void UpdateLoaction(Window window,FrameworkElement element, AnchorLocation location)
+        public static void UpdateLocation(Window window,FrameworkElement element, AnchorLocation location)
         {
             // Manual startup is required, otherwise WPF ignores the Left and Top set below when
             // the window is shown.

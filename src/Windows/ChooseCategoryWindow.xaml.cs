@@ -104,7 +104,7 @@ namespace AlvoLio.Windows
             {
                 // Placement runs on Loaded because the child window's size is needed to anchor it
                 // to the clicked button.
-                WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
+                WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
             };
             window.ShowDialog();
         }

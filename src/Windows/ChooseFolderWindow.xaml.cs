@@ -123,7 +123,7 @@ namespace AlvoLio.Windows
             window.Loaded += delegate (object eventSender, RoutedEventArgs eventArgs)
             {
                 // The nested window is anchored to the clicked button once its size is known.
-                WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
+                WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
             };
             window.ShowDialog();
         }
@@ -206,7 +206,7 @@ namespace AlvoLio.Windows
                     // Placement is deferred on the dispatcher so layout after Loaded has finished
                     // and the window's size is final.
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
-                        WindowPlacementHelper.UpdateLoaction(window, button, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                        WindowPlacementHelper.UpdateLocation(window, button, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                     }));
                 };
                 window.ShowDialog();
@@ -251,7 +251,7 @@ namespace AlvoLio.Windows
                 window.Loaded += delegate (object eventSender, RoutedEventArgs eventArgs)
                 {
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
-                        WindowPlacementHelper.UpdateLoaction(window, button, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                        WindowPlacementHelper.UpdateLocation(window, button, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                     }));
                 };
                 window.ShowDialog();
@@ -328,7 +328,7 @@ namespace AlvoLio.Windows
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
                         // The window is anchored to the folder's row, since folder rows have no
                         // header button.
-                        WindowPlacementHelper.UpdateLoaction(window, selectedViewItem, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
+                        WindowPlacementHelper.UpdateLocation(window, selectedViewItem, Common.AnchorLocation.LEFT_TO_LEFT_TOP_TO_BOTTOM);
                     }));
                 };
                 window.ShowDialog();

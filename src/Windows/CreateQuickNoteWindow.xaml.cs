@@ -215,7 +215,7 @@ namespace AlvoLio.Windows
                 // has finished.
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(chooseFolderWindow, sender as FrameworkElement, AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
+                    WindowPlacementHelper.UpdateLocation(chooseFolderWindow, sender as FrameworkElement, AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
                 }));
             };
 

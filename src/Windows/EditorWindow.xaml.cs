@@ -277,7 +277,7 @@ namespace AlvoLio.Windows
             window.Loaded += delegate (object eventSender, RoutedEventArgs eventArgs)
             {
                 // Reposition window
-                WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_TOP_TO_BOTTOM);
+                WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_TOP_TO_BOTTOM);
             };
 
             window.ShowDialog();

@@ -341,7 +341,7 @@ namespace AlvoLio.Windows
                 {
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+                        WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
                     }));
                 };
 
@@ -367,7 +367,7 @@ namespace AlvoLio.Windows
                 window.Loaded += (eventSender, eventArgs) =>
                 {
 
-                    WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+                    WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
 
                 };
 

@@ -292,7 +292,7 @@ namespace AlvoLio.Windows
 
             premiumWindow.Loaded += (eventSender, eventArgs) =>
             {
-                WindowPlacementHelper.UpdateLoaction(premiumWindow, sender as FrameworkElement,
+                WindowPlacementHelper.UpdateLocation(premiumWindow, sender as FrameworkElement,
                     AnchorLocation.RIGHT_TO_RIGHT_TOP_TO_BOTTOM);
             };
             premiumWindow.ShowDialog();
@@ -396,7 +396,7 @@ namespace AlvoLio.Windows
             {
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                 {
-                    WindowPlacementHelper.UpdateLoaction(chooseFolderWindow, sender as FrameworkElement,
+                    WindowPlacementHelper.UpdateLocation(chooseFolderWindow, sender as FrameworkElement,
                         AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
                 }));
             };

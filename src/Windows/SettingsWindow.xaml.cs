@@ -133,7 +133,7 @@ namespace AlvoLio.Windows
             {
                 Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLocation(confirmWindow, this.ComboBoxLanguage, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
             bool? confirmed = confirmWindow.ShowDialog();
             if (!confirmed.HasValue || !confirmed.Value)
                 return;
@@ -195,7 +195,7 @@ namespace AlvoLio.Windows
             {
                 Message = Languages.NeedRestartNow
             };
-            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+            confirmWindow.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLocation(confirmWindow, this.ComboBoxWindowLayoutStyle, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
             bool? confirmed = confirmWindow.ShowDialog();
             if (!confirmed.HasValue || !confirmed.Value)
                 return;
@@ -216,7 +216,7 @@ namespace AlvoLio.Windows
                 {
                     Owner = GetWindow(sender as DependencyObject)
                 };
-                window.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLoaction(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+                window.Loaded += (eventSender, eventArgs) => WindowPlacementHelper.UpdateLocation(window, toggleButton, AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
                 // Syncs the toggle from the stored password when the dialog closes. If no
                 // non-blank password was set, for example on cancel, the toggle falls back to
                 // unchecked.

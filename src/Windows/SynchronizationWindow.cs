@@ -51,7 +51,7 @@ public partial class SynchronizationWindow : Window
 		};
 		window.Loaded += delegate
 		{
-			Helper.WindowPlacementHelper.UpdateLoaction(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
+			Helper.WindowPlacementHelper.UpdateLocation(window, sender as FrameworkElement, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
 		};
 		window.Unloaded += delegate
 		{
@@ -149,7 +149,7 @@ public partial class SynchronizationWindow : Window
 			};
 			window.Loaded += delegate
 			{
-				Helper.WindowPlacementHelper.UpdateLoaction(window, selectedViewItem, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
+				Helper.WindowPlacementHelper.UpdateLocation(window, selectedViewItem, Common.AnchorLocation.LEFT_TO_LEFT_BOTTOM_TO_TOP);
 			};
 			window.ShowDialog();
 		}
@@ -303,7 +303,7 @@ public partial class SynchronizationWindow : Window
 		};
 		window.Loaded += delegate
 		{
-			Helper.WindowPlacementHelper.UpdateLoaction(window, toggleButton, Common.AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
+			Helper.WindowPlacementHelper.UpdateLocation(window, toggleButton, Common.AnchorLocation.RIGHT_TO_RIGHT_BOTTOM_TO_TOP);
 		};
 		if (window.ShowDialog() == true)
 		{
